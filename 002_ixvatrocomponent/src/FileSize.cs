@@ -3,7 +3,7 @@ namespace ixvatro.component
     /// <summary>
     /// 文件的大小单位
     /// </summary>
-    public static class FileSize
+    public static partial class FileSize
     {
         public const int OneKB = 1024;
         public const int OneMB = OneKB * OneKB;

@@ -1,5 +1,4 @@
 using System;
-using ixvatro.synclient.rest;
 using ixvatro.synclient.domain.service;
 
 namespace ixvatro.synclient.domain

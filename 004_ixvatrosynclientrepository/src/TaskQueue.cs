@@ -254,7 +254,7 @@ namespace ixvatro.synclient.repository
             IEnumerable<TaskEntity> SelectTask = from i in TaskTable
                                                  select new { Key = i, taskEntity = i.Value } into t
                                                  where
-                                                     t.taskEntity.SyncType != SyncMode.None &&
+                                                     t.taskEntity.SyncType != SyncMode.Init &&
                                                      t.taskEntity.TaskStatus != TaskStatus.Complete &&
                                                      t.taskEntity.TaskStatus != TaskStatus.Failed &&
                                                      t.taskEntity.TaskStatus != TaskStatus.Cancel
@@ -275,7 +275,7 @@ namespace ixvatro.synclient.repository
             int taskCount = 0;
             IEnumerable<TaskEntity> SelectTask = from i in TaskTable
                                                  select new { Key = i, taskEntity = i.Value } into t
-                                                 where t.taskEntity.SyncType != SyncMode.None
+                                                 where t.taskEntity.SyncType != SyncMode.Init
                                                  select t.taskEntity;
             if (SelectTask.Any())
             {
@@ -297,7 +297,7 @@ namespace ixvatro.synclient.repository
             IEnumerable<TaskEntity> SelectTask = from i in TaskTable
                                                  select new { Key = i, taskEntity = i.Value } into t
                                                  where
-                                                     t.taskEntity.SyncType != SyncMode.None &&
+                                                     t.taskEntity.SyncType != SyncMode.Init &&
                                                      t.taskEntity.TaskStatus != TaskStatus.NewTask &&
                                                      t.taskEntity.TaskStatus != TaskStatus.Processing &&
                                                      t.taskEntity.TaskStatus != TaskStatus.Wait &&
@@ -322,7 +322,7 @@ namespace ixvatro.synclient.repository
             List<TaskEntity> taskList = null;
             var selectDownloadTask = from i in TaskTable
                                      where
-                                         i.Value.SyncType != SyncMode.None
+                                         i.Value.SyncType != SyncMode.Init
                                          && i.Value.TaskStatus == TaskStatus.Wait
                                          && i.Value.SyncType == syncModel
                                      select i.Value;
@@ -425,7 +425,7 @@ namespace ixvatro.synclient.repository
             // the remaining tasks keep their old status.
             var taskArra = from i in TaskTable
                            where
-                                i.Value.SyncType != SyncMode.None && i.Value.TaskStatus != TaskStatus.Complete ||
+                                i.Value.SyncType != SyncMode.Init && i.Value.TaskStatus != TaskStatus.Complete ||
                                 i.Value.TaskStatus == TaskStatus.Failed
                            select i.Value;
             if (taskArra.Any())
@@ -438,7 +438,7 @@ namespace ixvatro.synclient.repository
                         // mode and are not complete, plus every failed task whatever its mode. A
                         // failed task with SyncMode.None gets here, and this step gives it the
                         // upload mode before its status is reset.
-                        if (task.SyncType == SyncMode.None)
+                        if (task.SyncType == SyncMode.Init)
                         {
                             task.SyncType = SyncMode.Upload;
                         }
@@ -601,7 +601,7 @@ namespace ixvatro.synclient.repository
             var selctTask = (from i in TaskTable
                              select new { Key = i, taskEntry = i.Value } into t
                              where
-                                 t.taskEntry.SyncType != SyncMode.None &&
+                                 t.taskEntry.SyncType != SyncMode.Init &&
                                  t.taskEntry.TaskStatus != TaskStatus.Complete
                              select t.taskEntry);
 

@@ -113,35 +113,35 @@ namespace ixvatro.synclient.winform.component
         /// </summary>
         public static FileEntityType ToFileEntryType(string fileType)
         {
-            FileEntityType fileEntryType = FileEntityType.公司空间;
+            FileEntityType fileEntryType = FileEntityType.EnterpriseFile;
             switch (fileType)
             {
                 case "onlinedisk":
-                    fileEntryType = FileEntityType.在线文档;
+                    fileEntryType = FileEntityType.PersonalFile;
                     break;
                 case "conferenceDoc":
-                    fileEntryType = FileEntityType.会议文档;
+                    fileEntryType = FileEntityType.ConferenceDoc;
                     break;
                 case "icon":
-                    fileEntryType = FileEntityType.头像文件;
+                    fileEntryType = FileEntityType.UserIcon;
                     break;
                 case "sharedisk":
-                    fileEntryType = FileEntityType.公司空间;
+                    fileEntryType = FileEntityType.EnterpriseFile;
                     break;
                 case "EntLogo":
-                    fileEntryType = FileEntityType.公司logo;
+                    fileEntryType = FileEntityType.EnterpriseLogo;
                     break;
                 case "sendfile":
-                    fileEntryType = FileEntityType.其他文件;
+                    fileEntryType = FileEntityType.SendFile;
                     break;
                 case "sendvoice":
-                    fileEntryType = FileEntityType.语音文件;
+                    fileEntryType = FileEntityType.SendVoice;
                     break;
                 case "backup_ent_file":
-                    fileEntryType = FileEntityType.备份文件;
+                    fileEntryType = FileEntityType.BackupEntFile;
                     break;
                 case "groupfile":
-                    fileEntryType = FileEntityType.群组文件;
+                    fileEntryType = FileEntityType.GroupFile;
                     break;
             }
             return fileEntryType;
@@ -158,31 +158,31 @@ namespace ixvatro.synclient.winform.component
             string fileType = "";
             switch (entryType)
             {
-                case FileEntityType.公司空间:
+                case FileEntityType.EnterpriseFile:
                     fileType = "sharedisk";
                     break;
-                case FileEntityType.在线文档:
+                case FileEntityType.PersonalFile:
                     fileType = "onlinedisk";
                     break;
-                case FileEntityType.会议文档:
+                case FileEntityType.ConferenceDoc:
                     fileType = "conferenceDoc";
                     break;
-                case FileEntityType.头像文件 :
+                case FileEntityType.UserIcon :
                     fileType = "icon";
                     break;
-                case FileEntityType.公司logo:
+                case FileEntityType.EnterpriseLogo:
                     fileType = "EntLogo";
                     break;
-                case FileEntityType.其他文件:
+                case FileEntityType.SendFile:
                     fileType = "sendfile";
                     break;
-                case FileEntityType.语音文件:
+                case FileEntityType.SendVoice:
                     fileType = "sendvoice";
                     break;
-                case FileEntityType.备份文件:
+                case FileEntityType.BackupEntFile:
                     fileType = "backup_ent_file";
                     break;
-                case FileEntityType.群组文件:
+                case FileEntityType.GroupFile:
                     fileType = "groupfile";
                     break;
             }

@@ -50,7 +50,7 @@ namespace ixvatro.synclient.winform.component
                         // The server is paged 200 items at a time. The offset advances by one per
                         // item received, so it always equals the count fetched so far.
                         curDirFile = _fileService.GetFileList(GetLocaFolderId(folderId), DtoConverter.ToFileType(fileType)
-                            , FileModeType.METADATA, SearchDocType.ALL, offset, 200, shareId);
+                            , FileModeType.METADATA, SearchDocType.all, offset, 200, shareId);
                         if (curDirFile.files.Count > 0)
                         {
                             foreach (FileNewDTO item in curDirFile.files)
@@ -128,20 +128,20 @@ namespace ixvatro.synclient.winform.component
                             {
                                 //根目录被删除 记录待办任务 -- 任务中心提示 
                                 string fName = folderName.Substring(folderName.LastIndexOf('\\'));
-                                if (fileType == FileEntityType.PERSONAL)
+                                if (fileType == FileEntityType.PersonalFile)
                                 {
                                     // 2 and 1 are the task ids AddParentTask uses for the personal
                                     // and enterprise roots. The root delete task is filed under
                                     // the matching one.
                                     AddParentTask(2, fileType, folderId, fName,
-                                    SyncMode.DELETE_LOCAL, SyncChangeType.ROOT_DELETE
+                                    SyncMode.Delete, SyncChangeType.ServerDelete
                                     , true, 0, folderName, 0, 0, "", shareId);
                                     MyCache.GetTaskQueue().TaskCommit();
                                 }
                                 else
                                 {
                                     AddParentTask(1, fileType, folderId, fName,
-                                    SyncMode.DELETE_LOCAL, SyncChangeType.ROOT_DELETE
+                                    SyncMode.Delete, SyncChangeType.ServerDelete
                                     , true, 0, folderName, 0, 0, "", shareId);
                                     MyCache.GetTaskQueue().TaskCommit();
                                 }
@@ -236,7 +236,7 @@ namespace ixvatro.synclient.winform.component
                 d = svrFileList.ToDictionary(it => it.fileName);
             }
 
-            TaskEntity[] entyties = fileType == FileEntityType.PERSONAL ? MyCache.GetTaskQueue().GetAllPersonalTask()
+            TaskEntity[] entyties = fileType == FileEntityType.PersonalFile ? MyCache.GetTaskQueue().GetAllPersonalTask()
                     : MyCache.GetTaskQueue().GetAllEnterpriseTask();
             if (entyties != null)
             {
@@ -288,7 +288,7 @@ namespace ixvatro.synclient.winform.component
             {
                 foreach (var fileEntry in nameList)
                 {
-                    string path = Path.Combine(MyCache.GetPersonalFolder().FullName, FileHelper.CheckRelativePath(fileEntry.Path));
+                    string path = Path.Combine(MyCache.GetEnterpriseFolder().FullName, FileHelper.CheckRelativePath(fileEntry.Path));
                     // Unlike the personal variant, a delete failure here propagates and leaves the
                     // remaining entries unprocessed.
                     FileHelper.SafeDeleteDirectory(path, true);
@@ -334,7 +334,7 @@ namespace ixvatro.synclient.winform.component
                     inshareID_temp = svrFolderList[i].shareId;
                 }
                 
-                FileEntity dbItem = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetFileById(fileId)
+                FileEntity dbItem = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetFileById(fileId)
                        : MyCache.GetEnterpriseRepo().GetFileById(fileId);
 
                 // The local folder already carries this server id, so this is either an existing
@@ -378,7 +378,7 @@ namespace ixvatro.synclient.winform.component
                                 {
                                     svrFolderList[i].fileName = localFolder.Name;
                                     AddParentTask(parentFolderId, DtoConverter.ToFileEntryType(svrFolderList[i].fileType), svrFolderList[i].fileId, svrFolderList[i].fileName,
-                                        SyncMode.NONE, SyncChangeType.LOCAL_UPDATE
+                                        SyncMode.Init, SyncChangeType.LocalRename
                                         , svrFolderList[i].folder, svrFolderList[i].version, "", svrFolderList[i].fileSize, 0, "文件夹名称过长", inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
 
@@ -441,7 +441,7 @@ namespace ixvatro.synclient.winform.component
                                     // folders and reported.
                                     FileHelper.ReadPelrafenSyncFile(tmpFileName);
 
-                                    if ((fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetFileById(fileId)
+                                    if ((fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetFileById(fileId)
                                         : MyCache.GetEnterpriseRepo().GetFileById(fileId)) != null)
                                     {
                                         doComplement = true;
@@ -473,21 +473,21 @@ namespace ixvatro.synclient.winform.component
                             // server id, which is linked again just below, from colliding.
                             dbItem.FileId = TaskIdGen.NextId();
                             AddParentTask(dbItem.ParentFolderId, fileType, dbItem.FileId, dbItem.FileName,
-                                       SyncMode.DELETE_LOCAL, SyncChangeType.ROOT_DELETE
+                                       SyncMode.Delete, SyncChangeType.ServerDelete
                                         , dbItem.IsFolder, dbItem.Version, dbItem.Path, dbItem.FileSize, 0, "", inshareID_temp);
                             MyCache.GetTaskQueue().TaskCommit();
                             // Failures while re-keying the old row are ignored. The new location
                             // is still created and linked afterwards.
                             try
                             {
-                                if (dbItem.FileType == FileEntityType.PERSONAL)
+                                if (dbItem.FileType == FileEntityType.PersonalFile)
                                 {
                                     MyCache.GetPersonalRepo().DeleteFileList(true, oldFileID, false);
                                     MyCache.GetPersonalRepo().Replace(dbItem);
                                 }
                                 else
                                 {
-                                    MyCache.GetPersonalRepo().DeleteFileList(true, oldFileID, false);
+                                    MyCache.GetEnterpriseRepo().DeleteFileList(true, oldFileID, false);
                                     MyCache.GetEnterpriseRepo().Replace(dbItem);
                                 }
                                 FileHelper.CreateSyncFolder(dbItem.Path, dbItem.FileId);
@@ -508,7 +508,7 @@ namespace ixvatro.synclient.winform.component
                             {
                                 //本地文件夹被删除
                                 AddParentTask(parentFolderId, DtoConverter.ToFileEntryType(svrFolderList[i].fileType), svrFolderList[i].fileId, svrFolderList[i].fileName,
-                                    SyncMode.DELETE_LOCAL, SyncChangeType.LOCAL_FOLDER_DELETED
+                                    SyncMode.Delete, SyncChangeType.LocalDelete
                                     , svrFolderList[i].folder, svrFolderList[i].version, "", svrFolderList[i].fileSize, 0, "删除云盘目录", inshareID_temp);
                                 continue;
                             }
@@ -525,7 +525,7 @@ namespace ixvatro.synclient.winform.component
                         // The conflicting local folder is kept. A failed task tells the user why,
                         // and recursion is skipped.
                         AddParentTask(parentFolderId, DtoConverter.ToFileEntryType(svrFolderList[i].fileType), svrFolderList[i].fileId, svrFolderList[i].fileName,
-                                  SyncMode.NONE, SyncChangeType.LOCAL_UPDATE
+                                  SyncMode.Init, SyncChangeType.LocalRename
                                    , svrFolderList[i].folder, svrFolderList[i].version, "", svrFolderList[i].fileSize, 0, "本地存在相同目录", inshareID_temp);
                         MyCache.GetTaskQueue().TaskCommit();
                         LogHelper.WriterLog(LogHelper.LogType.Warn, "FileSyncLogic_SyncServerFolders", "本地存在相同目录", 3);
@@ -554,7 +554,7 @@ namespace ixvatro.synclient.winform.component
             long folderId = 0;
             string name = string.Empty;
             string fullName = string.Empty;
-            if (fileType == FileEntityType.PERSONAL)
+            if (fileType == FileEntityType.PersonalFile)
             {
                 // Id 2 stands for the personal root and id 1 for the enterprise root. Ancestors
                 // missing from the database are attached to one of these.
@@ -583,20 +583,20 @@ namespace ixvatro.synclient.winform.component
             parentTask.FileSize = fileSize;
             parentTask.ConflictFileDownLoadSize = conflictFileDownLoadSize;
             // A LOCAL_UPDATE task is born failed. It only informs the user and is never executed.
-            if (parentTask.ChangeType == SyncChangeType.LOCAL_UPDATE)
+            if (parentTask.ChangeType == SyncChangeType.LocalRename)
             {//同名文件 任务生成后直接为异常任务 不能进行其他操作
                 parentTask.TaskStatus = TaskStatus.Failed;
             }
             //上传文档预览不支持 taskStatus修改
-            if (parentTask.ChangeType == SyncChangeType.LOCAL_NEW && parentTask.SyncType == SyncMode.NONE)
+            if (parentTask.ChangeType == SyncChangeType.LocalNew && parentTask.SyncType == SyncMode.Init)
             {
-                parentTask.TaskStatus = TaskStatus.NotSuppoted;
+                parentTask.TaskStatus = TaskStatus.Ignore;
             }
 
             parentTask.TaskErrInfo = errInfo;
 
             // CONFLICT_SAME uploads set IgnoreSame on the task.
-            if (parentTask.ChangeType == SyncChangeType.CONFLICT_SAME)
+            if (parentTask.ChangeType == SyncChangeType.LocalModify)
             {
                 parentTask.IgnoreSame = true;
             }
@@ -607,13 +607,13 @@ namespace ixvatro.synclient.winform.component
             // a task.
             if (parentId > 0)
             {
-                FileEntity parentFileEntry = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetFileById(parentId)
+                FileEntity parentFileEntry = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetFileById(parentId)
                     : MyCache.GetEnterpriseRepo().GetFileById(parentId);
                 if (parentFileEntry != null)
                 {
                     if (MyCache.GetTaskQueue().GetTaskByFileId(parentFileEntry.FileId) == null)
                     {
-                        FileEntity grandParentFileEntry = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetFileById(parentFileEntry.ParentFolderId)
+                        FileEntity grandParentFileEntry = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetFileById(parentFileEntry.ParentFolderId)
                             : MyCache.GetEnterpriseRepo().GetFileById(parentFileEntry.ParentFolderId);
                         // A parent whose own parent is unknown is attached directly to the root
                         // id, so the climb ends at a root instead of at a missing entry.
@@ -622,7 +622,7 @@ namespace ixvatro.synclient.winform.component
                             parentFileEntry.ParentFolderId = folderId;
                         }
                         AddParentTask(parentFileEntry.ParentFolderId, fileType, parentFileEntry.FileId, parentFileEntry.FileName,
-                               SyncMode.NONE, SyncChangeType.NONE
+                               SyncMode.Init, SyncChangeType.NoChange
                                , true, parentFileEntry.Version, parentFileEntry.Path, parentFileEntry.FileSize, 0, "", shareId);
                         MyCache.GetTaskQueue().TaskCommit();
                     }
@@ -637,7 +637,7 @@ namespace ixvatro.synclient.winform.component
                           fileType,
                           folderId,
                           name,
-                          SyncMode.NONE, SyncChangeType.NONE
+                          SyncMode.Init, SyncChangeType.NoChange
                           , true, 0, fullName, 0, 0, "", shareId);
                         MyCache.GetTaskQueue().TaskCommit();
                     }
@@ -659,7 +659,7 @@ namespace ixvatro.synclient.winform.component
         {
             Dictionary<long, FileInfo> localFileIdDict = GetLocalFileIdDict(folderName);
             Dictionary<string, FileInfo> localFileNameDict = GetLocalFileNameDict(folderName);
-            Repository repo = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo() : MyCache.GetEnterpriseRepo();
+            Repository repo = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo() : MyCache.GetEnterpriseRepo();
             for (int i = 0; i < svrFileList.Count; i++)
             {
                 //基础参数开始
@@ -755,20 +755,20 @@ namespace ixvatro.synclient.winform.component
                                     {
                                         // Only the local content changed, so the local copy is
                                         // queued for upload.
-                                        case SyncChangeType.CONFLICT_SAME:
+                                        case SyncChangeType.LocalModify:
                                             AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                SyncMode.TOCLOUD,
-                                                SyncChangeType.CONFLICT_SAME, false, svrFileList[i].version, folderName + "\\" + fileName, loaclFile.Length, 0, "",
+                                                SyncMode.Upload,
+                                                SyncChangeType.LocalModify, false, svrFileList[i].version, folderName + "\\" + fileName, loaclFile.Length, 0, "",
                                                 inshareID_temp);
                                             MyCache.GetTaskQueue().TaskCommit();
                                             break;
                                         // Only the server content changed, so a download replaces
                                         // the local copy.
-                                        case SyncChangeType.SERV_UPDATE:
+                                        case SyncChangeType.ServerModify:
                                             //下载更新本地
                                             AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                SyncMode.TOLOCAL,
-                                                SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, svrFileList[i].fileSize, 0, "",
+                                                SyncMode.Download,
+                                                SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, svrFileList[i].fileSize, 0, "",
                                                 inshareID_temp);
                                             MyCache.GetTaskQueue().TaskCommit();
                                             break;
@@ -776,11 +776,11 @@ namespace ixvatro.synclient.winform.component
                                         // queued as CONFLICT and carries both sizes: the local
                                         // length to upload and the server size for the conflict
                                         // download.
-                                        case (SyncChangeType.CONFLICT_SAME | SyncChangeType.SERV_UPDATE):
+                                        case (SyncChangeType.LocalModify | SyncChangeType.ServerModify):
                                             //md5改变 需要创建冲突文件
                                             AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                SyncMode.TOCLOUD,
-                                                SyncChangeType.CONFLICT
+                                                SyncMode.Upload,
+                                                SyncChangeType.ConflictFile
                                                 , false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, loaclFile.Length, svrFileList[i].fileSize, ""
                                                 , inshareID_temp);
                                             MyCache.GetTaskQueue().TaskCommit();
@@ -794,8 +794,8 @@ namespace ixvatro.synclient.winform.component
                                 else
                                 {
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                SyncMode.TOLOCAL,
-                                                SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, svrFileList[i].fileSize, 0, ""
+                                                SyncMode.Download,
+                                                SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, svrFileList[i].fileSize, 0, ""
                                                 , inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                 }
@@ -807,8 +807,8 @@ namespace ixvatro.synclient.winform.component
                                 // cannot be told apart from an unrelated file, so it is queued as
                                 // a conflict rather than overwritten.
                                 AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                SyncMode.TOCLOUD,
-                                                SyncChangeType.CONFLICT, false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, loaclFile.Length, svrFileList[i].fileSize, ""
+                                                SyncMode.Upload,
+                                                SyncChangeType.ConflictFile, false, svrFileList[i].version, folderName + "\\" + svrFileList[i].fileName, loaclFile.Length, svrFileList[i].fileSize, ""
                                                 , inshareID_temp);
                                 MyCache.GetTaskQueue().TaskCommit();
                             }
@@ -845,7 +845,7 @@ namespace ixvatro.synclient.winform.component
 
                             switch (syncChangeType)
                             {
-                                case SyncChangeType.LOCAL_UPDATE:
+                                case SyncChangeType.LocalRename:
                                     //重命名复原——只复原名称（处理文件夹APP后缀命名问题)
                                     index = localFile.Name.LastIndexOf('.');
 
@@ -862,7 +862,7 @@ namespace ixvatro.synclient.winform.component
                                         else
                                         {
                                             AddParentTask(parentId, fileType, svrFileList[i].fileId, localFile.Name,
-                                               SyncMode.NONE, SyncChangeType.LOCAL_NEW
+                                               SyncMode.Init, SyncChangeType.LocalNew
                                                 , false, 0, localFile.FullName, localFile.Length, 0, "文件名称过长", inshareID_temp);
                                             MyCache.GetTaskQueue().TaskCommit();
                                         }
@@ -879,28 +879,28 @@ namespace ixvatro.synclient.winform.component
                                         continue;
                                     }
 
-                                case SyncChangeType.CONFLICT_SAME:
+                                case SyncChangeType.LocalModify:
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                 SyncMode.TOCLOUD,
-                                                 SyncChangeType.CONFLICT_SAME, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
+                                                 SyncMode.Upload,
+                                                 SyncChangeType.LocalModify, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
                                                 inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
-                                case SyncChangeType.SERV_UPDATE_AND_NAME_DIFF:
+                                case SyncChangeType.ServerRename:
                                     //文件更改名称
                                     localFile.MoveTo(filePath);
                                     UpdateLocalDb(svrFileList[i], localFile, fileType, string.Empty, parentId);
                                     continue;
-                                case SyncChangeType.SERV_UPDATE:
+                                case SyncChangeType.ServerModify:
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, fileName,
-                                           SyncMode.TOLOCAL,
-                                           SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                           SyncMode.Download,
+                                           SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                                inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
                                 // Renamed and edited locally. The rename goes to the server first,
                                 // so the upload task below uses the new name and version.
-                                case (SyncChangeType.CONFLICT_SAME | SyncChangeType.LOCAL_UPDATE):
+                                case (SyncChangeType.LocalModify | SyncChangeType.LocalRename):
                                     index = localFile.Name.LastIndexOf('.');
 
                                     if (index > -1)
@@ -913,8 +913,8 @@ namespace ixvatro.synclient.winform.component
                                                 UpdateLocalDb(dto, localFile, fileType, string.Empty, parentId);
                                                 svrFileList[i].version = dto.version;
                                                 AddParentTask(parentId, fileType, dto.fileId, dto.fileName,
-                                                    SyncMode.TOCLOUD,
-                                                    SyncChangeType.CONFLICT_SAME, false, dto.version, folderName + "\\" + dto.fileName, localFile.Length, 0, "",
+                                                    SyncMode.Upload,
+                                                    SyncChangeType.LocalModify, false, dto.version, folderName + "\\" + dto.fileName, localFile.Length, 0, "",
                                                     inshareID_temp);
                                             }
                                             else
@@ -922,8 +922,8 @@ namespace ixvatro.synclient.winform.component
                                                 //文件更改名称
                                                 localFile.MoveTo(filePath);
                                                 AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                    SyncMode.TOCLOUD,
-                                                    SyncChangeType.CONFLICT_SAME, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
+                                                    SyncMode.Upload,
+                                                    SyncChangeType.LocalModify, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
                                                     inshareID_temp);
                                             }
                                             MyCache.GetTaskQueue().TaskCommit();
@@ -931,7 +931,7 @@ namespace ixvatro.synclient.winform.component
                                         else
                                         {
                                             AddParentTask(parentId, fileType, svrFileList[i].fileId, localFile.Name,
-                                               SyncMode.NONE, SyncChangeType.LOCAL_NEW
+                                               SyncMode.Init, SyncChangeType.LocalNew
                                                 , false, 0, localFile.FullName, localFile.Length, 0, "文件名称过长", inshareID_temp);
                                             MyCache.GetTaskQueue().TaskCommit();
                                         }
@@ -943,14 +943,14 @@ namespace ixvatro.synclient.winform.component
                                         //文件更改名称
                                         localFile.MoveTo(filePath);
                                         AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                SyncMode.TOCLOUD,
-                                                SyncChangeType.CONFLICT_SAME, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
+                                                SyncMode.Upload,
+                                                SyncChangeType.LocalModify, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
                                                 inshareID_temp);
                                         MyCache.GetTaskQueue().TaskCommit();
                                         UpdateLocalDb(svrFileList[i], localFile, fileType, string.Empty, parentId);
                                         continue;
                                     }
-                                case (SyncChangeType.LOCAL_UPDATE | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF):
+                                case (SyncChangeType.LocalRename | SyncChangeType.ServerRename):
                                     index = localFile.Name.LastIndexOf('.');
 
                                     if (index > -1 && !shareIsmake)
@@ -964,7 +964,7 @@ namespace ixvatro.synclient.winform.component
                                         else
                                         {
                                             AddParentTask(parentId, fileType, svrFileList[i].fileId, localFile.Name,
-                                               SyncMode.NONE, SyncChangeType.LOCAL_NEW
+                                               SyncMode.Init, SyncChangeType.LocalNew
                                                 , false, 0, localFile.FullName, localFile.Length, 0, "文件名称过长", inshareID_temp);
                                             MyCache.GetTaskQueue().TaskCommit();
                                         }
@@ -981,7 +981,7 @@ namespace ixvatro.synclient.winform.component
                                 // The local name changed, and the server content also changed
                                 // while the local content did not. The local copy is deleted and
                                 // fully downloaded again.
-                                case (SyncChangeType.LOCAL_UPDATE | SyncChangeType.SERV_UPDATE):
+                                case (SyncChangeType.LocalRename | SyncChangeType.ServerModify):
                                     //云盘修改名称 md5相同
                                     index = localFile.Name.LastIndexOf('.');
                                     if (index > -1 && !shareIsmake)
@@ -1017,24 +1017,24 @@ namespace ixvatro.synclient.winform.component
                                     }
 
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, fileName,
-                                       SyncMode.TOLOCAL,
-                                      SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                       SyncMode.Download,
+                                      SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                           inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
-                                case (SyncChangeType.CONFLICT_SAME | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF):
+                                case (SyncChangeType.LocalModify | SyncChangeType.ServerRename):
                                     //补全上传
                                     localFile.MoveTo(filePath);
                                     UpdateLocalDb(svrFileList[i], localFile, fileType, string.Empty, parentId);
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                       SyncMode.TOCLOUD,
-                                        SyncChangeType.CONFLICT_SAME, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
+                                       SyncMode.Upload,
+                                        SyncChangeType.LocalModify, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
                                            inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
                                 // The server renamed and changed the file with no local edits. The
                                 // old copy is removed and the file downloaded under the new name.
-                                case (SyncChangeType.SERV_UPDATE | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF):
+                                case (SyncChangeType.ServerModify | SyncChangeType.ServerRename):
                                     try
                                     {
                                         File.Delete(filePath);
@@ -1044,14 +1044,14 @@ namespace ixvatro.synclient.winform.component
                                         LogHelper.WriterLog(LogHelper.LogType.Warn, "FileSyncLogic_SyncServerFiles", "文件比对时云盘名称修改MD5更改时，删除本地文件失败" + ex.Message, 3);
                                     }
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, fileName,
-                                       SyncMode.TOLOCAL,
-                                       SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                       SyncMode.Download,
+                                       SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                            inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
                                 // Every change on both sides: the local rename wins on the server,
                                 // and the local content is uploaded as CONFLICT_SAME.
-                                case (SyncChangeType.CONFLICT_SAME | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF | SyncChangeType.LOCAL_UPDATE):
+                                case (SyncChangeType.LocalModify | SyncChangeType.ServerRename | SyncChangeType.LocalRename):
                                     index = localFile.Name.LastIndexOf('.');
                                     if (index > -1 && !shareIsmake)
                                     {
@@ -1074,14 +1074,14 @@ namespace ixvatro.synclient.winform.component
                                         UpdateLocalDb(svrFileList[i], localFile, fileType, string.Empty, parentId);
                                     }
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                                 SyncMode.TOCLOUD,
-                                      SyncChangeType.CONFLICT_SAME, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
+                                                 SyncMode.Upload,
+                                      SyncChangeType.LocalModify, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, 0, "",
                                           inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
                                 // Both contents differ as well as the local name. A CONFLICT task
                                 // carries both sizes so both versions can be kept.
-                                case (SyncChangeType.CONFLICT_SAME | SyncChangeType.SERV_UPDATE | SyncChangeType.LOCAL_UPDATE):
+                                case (SyncChangeType.LocalModify | SyncChangeType.ServerModify | SyncChangeType.LocalRename):
                                     index = localFile.Name.LastIndexOf('.');
                                     if (index > -1 && !shareIsmake)
                                     {
@@ -1107,22 +1107,22 @@ namespace ixvatro.synclient.winform.component
                                     }
 
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                      SyncMode.TOCLOUD,
-                                        SyncChangeType.CONFLICT, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, svrFileList[i].fileSize, "",
+                                      SyncMode.Upload,
+                                        SyncChangeType.ConflictFile, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, svrFileList[i].fileSize, "",
                                            inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
-                                case (SyncChangeType.CONFLICT_SAME | SyncChangeType.SERV_UPDATE | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF):
+                                case (SyncChangeType.LocalModify | SyncChangeType.ServerModify | SyncChangeType.ServerRename):
                                     localFile.MoveTo(filePath);
                                     UpdateLocalDb(svrFileList[i], localFile, fileType, entry.Md5, parentId);
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                        SyncMode.TOCLOUD,
-                                        SyncChangeType.CONFLICT, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, svrFileList[i].fileSize, "",
+                                        SyncMode.Upload,
+                                        SyncChangeType.ConflictFile, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, svrFileList[i].fileSize, "",
                                             inshareID_temp
                                         );
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
-                                case (SyncChangeType.LOCAL_UPDATE | SyncChangeType.SERV_UPDATE | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF):
+                                case (SyncChangeType.LocalRename | SyncChangeType.ServerModify | SyncChangeType.ServerRename):
                                     index = localFile.Name.LastIndexOf('.');
                                     if (index > -1 && !shareIsmake)
                                     {
@@ -1145,12 +1145,12 @@ namespace ixvatro.synclient.winform.component
                                         UpdateLocalDb(svrFileList[i], localFile, fileType, string.Empty, parentId);
                                     }
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                        SyncMode.TOLOCAL,
-                                        SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                        SyncMode.Download,
+                                        SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                             inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
-                                case (SyncChangeType.CONFLICT_SAME | SyncChangeType.LOCAL_UPDATE | SyncChangeType.SERV_UPDATE | SyncChangeType.SERV_UPDATE_AND_NAME_DIFF):
+                                case (SyncChangeType.LocalModify | SyncChangeType.LocalRename | SyncChangeType.ServerModify | SyncChangeType.ServerRename):
                                     index = localFile.Name.LastIndexOf('.');
                                     if (index > -1 && !shareIsmake)
                                     {
@@ -1173,8 +1173,8 @@ namespace ixvatro.synclient.winform.component
                                         UpdateLocalDb(svrFileList[i], localFile, fileType, string.Empty, parentId);
                                     }
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                        SyncMode.TOCLOUD,
-                                        SyncChangeType.CONFLICT, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, svrFileList[i].fileSize, "",
+                                        SyncMode.Upload,
+                                        SyncChangeType.ConflictFile, false, svrFileList[i].version, folderName + "\\" + fileName, localFile.Length, svrFileList[i].fileSize, "",
                                             inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                     continue;
@@ -1193,8 +1193,8 @@ namespace ixvatro.synclient.winform.component
                                 if (!File.Exists(entry.Path))
                                 {//删除云盘
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                        SyncMode.DELETE_LOCAL,
-                                        SyncChangeType.LOCAL_FOLDER_DELETED, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                        SyncMode.Delete,
+                                        SyncChangeType.LocalDelete, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                             inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                 }
@@ -1203,8 +1203,8 @@ namespace ixvatro.synclient.winform.component
                                     // A stored path that still exists under another name means the
                                     // file could not be matched. The server copy is downloaded.
                                     AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                         SyncMode.TOLOCAL,
-                                         SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                         SyncMode.Download,
+                                         SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                              inshareID_temp);
                                     MyCache.GetTaskQueue().TaskCommit();
                                 }
@@ -1212,8 +1212,8 @@ namespace ixvatro.synclient.winform.component
                             else
                             {
                                 AddParentTask(parentId, fileType, svrFileList[i].fileId, svrFileList[i].fileName,
-                                         SyncMode.TOLOCAL,
-                                         SyncChangeType.SERV_UPDATE, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                                         SyncMode.Download,
+                                         SyncChangeType.ServerModify, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                              inshareID_temp);
                                 MyCache.GetTaskQueue().TaskCommit();
                             }
@@ -1224,8 +1224,8 @@ namespace ixvatro.synclient.winform.component
                         // Unknown to both the local folder and the database, so the file is new on
                         // the server and gets downloaded.
                         AddParentTask(parentId, fileType, svrFileList[i].fileId, fileName,
-                            SyncMode.TOLOCAL,
-                            SyncChangeType.NEW, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
+                            SyncMode.Download,
+                            SyncChangeType.ServerNew, false, svrFileList[i].version, folderName + "\\" + fileName, svrFileList[i].fileSize, 0, "",
                                 inshareID_temp);
                         MyCache.GetTaskQueue().TaskCommit();
                     }
@@ -1280,7 +1280,7 @@ namespace ixvatro.synclient.winform.component
                     if (list == null || list.Count <= 0)
                     {
                         MyCache.taskSyncSumNum++;
-                        FileEntity entry = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetFileByPentIdAndId(folderId, parentId)
+                        FileEntity entry = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetFileByPentIdAndId(folderId, parentId)
                             : MyCache.GetEnterpriseRepo().GetFileByPentIdAndId(folderId, parentId);
                         if (entry != null)
                         {
@@ -1291,19 +1291,19 @@ namespace ixvatro.synclient.winform.component
                                 long oldFileID = entry.FileId;
                                 entry.FileId = TaskIdGen.NextId();
                                 AddParentTask(parentId, fileType, entry.FileId, entry.FileName,
-                                   SyncMode.DELETE_LOCAL, SyncChangeType.ROOT_DELETE
+                                   SyncMode.Delete, SyncChangeType.ServerDelete
                                     , entry.IsFolder, entry.Version, localFolder.FullName, entry.FileSize, 0, "", shareId);
                                 MyCache.GetTaskQueue().TaskCommit();
                                 try
                                 {
-                                    if (entry.FileType == FileEntityType.PERSONAL)
+                                    if (entry.FileType == FileEntityType.PersonalFile)
                                     {
                                         MyCache.GetPersonalRepo().DeleteFileList(true, oldFileID, false);
                                         MyCache.GetPersonalRepo().Replace(entry);
                                     }
                                     else
                                     {
-                                        MyCache.GetPersonalRepo().DeleteFileList(true, oldFileID, false);
+                                        MyCache.GetEnterpriseRepo().DeleteFileList(true, oldFileID, false);
                                         MyCache.GetEnterpriseRepo().Replace(entry);
                                     }
                                     FileHelper.CreateSyncFolder(entry.Path, entry.FileId);
@@ -1342,7 +1342,7 @@ namespace ixvatro.synclient.winform.component
                 , DtoConverter.ToFileType(fileType), shareId);
                 FileEntity entry = DtoConverter.ToFileEntry(dto, parentId);
                 entry.Path = curPath;
-                if (fileType == FileEntityType.PERSONAL)
+                if (fileType == FileEntityType.PersonalFile)
                 {
                     MyCache.GetPersonalRepo().Replace(entry);
                 }
@@ -1358,7 +1358,7 @@ namespace ixvatro.synclient.winform.component
                 // A folder with no server id gets a negative id derived from its path hash. This
                 // keeps it apart from real server ids, which are positive.
                 AddParentTask(oldFolderID, fileType, 0 - curPath.GetHashCode(), newFolderName
-                   , SyncMode.NONE, SyncChangeType.LOCAL_UPDATE
+                   , SyncMode.Init, SyncChangeType.LocalRename
                      , true, 0, curPath, 0, 0, "文件夹名称过长", shareId);
                 MyCache.GetTaskQueue().TaskCommit();
             }
@@ -1387,13 +1387,13 @@ namespace ixvatro.synclient.winform.component
                 if (!isNewFolder)
                 {
                     long physicalId = WindowsApi.GetPhysicalId(localFile.FullName);
-                    FileEntity locadb = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetPhysicalId(physicalId)
+                    FileEntity locadb = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetPhysicalId(physicalId)
                         : MyCache.GetEnterpriseRepo().GetPhysicalId(physicalId);
                     if (locadb == null)
                     {
                         // Falling back to the full path covers rows whose stored physical id no
                         // longer matches the file.
-                        locadb = fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetPathFullName(localFile.FullName)
+                        locadb = fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetPathFullName(localFile.FullName)
                         : MyCache.GetEnterpriseRepo().GetPathFullName(localFile.FullName);
                     }
 
@@ -1429,11 +1429,11 @@ namespace ixvatro.synclient.winform.component
                                 locadb.FileId = TaskIdGen.NextId();
 
                                 AddParentTask(parentFolderId, fileType, locadb.FileId, locadb.FileName,
-                                    SyncMode.DELETE_LOCAL, SyncChangeType.ROOT_DELETE
+                                    SyncMode.Delete, SyncChangeType.ServerDelete
                                      , false, locadb.Version, localFile.FullName, locadb.FileSize, 0, "", shareId);
                                 isNew = false;
 
-                                if (locadb.FileType == FileEntityType.PERSONAL)
+                                if (locadb.FileType == FileEntityType.PersonalFile)
                                 {
                                     MyCache.GetPersonalRepo().Replace(locadb);
                                 }
@@ -1460,20 +1460,20 @@ namespace ixvatro.synclient.winform.component
                         {
                             if (localFile.Name.Length <= 60)
                             {
-                                if ((fileType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo().GetPathFullName(pair.Value.FullName)
+                                if ((fileType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo().GetPathFullName(pair.Value.FullName)
                                     : MyCache.GetEnterpriseRepo().GetPathFullName(pair.Value.FullName)) == null)
                                 {
                                     // A negative path-hash id marks upload tasks that have no
                                     // server id yet.
                                     AddParentTask(parentFolderId, fileType, 0 - localFile.FullName.GetHashCode(), localFile.Name,
-                                      SyncMode.TOCLOUD, SyncChangeType.LOCAL_NEW
+                                      SyncMode.Upload, SyncChangeType.LocalNew
                                       , false, 0, folderName + "\\" + localFile.Name, localFile.Length, 0, "", shareId);
                                 }
                             }
                             else
                             {
                                 AddParentTask(parentFolderId, fileType, 0 - localFile.FullName.GetHashCode(), localFile.Name,
-                                SyncMode.NONE, SyncChangeType.LOCAL_NEW
+                                SyncMode.Init, SyncChangeType.LocalNew
                                 , false, 0, localFile.FullName, localFile.Length, 0, "文件名称过长", shareId);
                             }
                         }
@@ -1481,7 +1481,7 @@ namespace ixvatro.synclient.winform.component
                     else
                     {
                         AddParentTask(parentFolderId, fileType, 0 - localFile.FullName.GetHashCode(), localFile.Name,
-                                   SyncMode.NONE, SyncChangeType.LOCAL_NEW
+                                   SyncMode.Init, SyncChangeType.LocalNew
                                    , false, 0, localFile.FullName, localFile.Length, 0, "该类型文件不支持上传", shareId);
                     }
                 }
@@ -1510,12 +1510,12 @@ namespace ixvatro.synclient.winform.component
         /// <returns></returns>
         private static SyncChangeType CompareServerItemDbItemLocalFile(FileNewDTO svrItem, FileEntity dbItem, FileInfo localFile, bool shareOperation, ref string localFileMd5)
         {
-            SyncChangeType syncChangeType = SyncChangeType.NONE;
+            SyncChangeType syncChangeType = SyncChangeType.NoChange;
 
             //本地文件名称不同包括文件夹名称 不相同 修改过
             if (!(GetTmpFileName(dbItem.FileName, dbItem.FileId, shareOperation)).Equals(localFile.Name))
             {
-                syncChangeType |= SyncChangeType.LOCAL_UPDATE;
+                syncChangeType |= SyncChangeType.LocalRename;
             }
             //本地修改时间不相同 修改过
             if (dbItem.LastWriteTime != localFile.LastWriteTime)
@@ -1528,7 +1528,7 @@ namespace ixvatro.synclient.winform.component
                 //Md5不同  修改过  
                 if (!dbItem.Md5.Equals(tmptLocalFileMd5, StringComparison.OrdinalIgnoreCase))
                 {
-                    syncChangeType |= SyncChangeType.CONFLICT_SAME;
+                    syncChangeType |= SyncChangeType.LocalModify;
                 }
 
             }
@@ -1537,14 +1537,14 @@ namespace ixvatro.synclient.winform.component
             // records a change made on the server side only.
             if (!dbItem.FileName.Equals(svrItem.fileName))
             {
-                syncChangeType |= SyncChangeType.SERV_UPDATE_AND_NAME_DIFF;
+                syncChangeType |= SyncChangeType.ServerRename;
             }
 
             // The stored hash is the content last agreed with the server. A different server hash
             // means the content changed remotely since then, whatever the local file holds.
             if (!dbItem.Md5.Equals(svrItem.MD5, StringComparison.OrdinalIgnoreCase))
             {
-                syncChangeType |= SyncChangeType.SERV_UPDATE;
+                syncChangeType |= SyncChangeType.ServerModify;
             }
 
             return syncChangeType;
@@ -1559,7 +1559,7 @@ namespace ixvatro.synclient.winform.component
         /// <returns></returns>
         private static SyncChangeType CompareServerItemLocalFileContent(FileNewDTO svrItem, FileEntity dbItem, FileInfo localFile, ref string localFileMd5)
         {
-            SyncChangeType syncChangeType = SyncChangeType.NONE;
+            SyncChangeType syncChangeType = SyncChangeType.NoChange;
             //本地修改时间不相同 修改过
             if (dbItem.LastWriteTime != localFile.LastWriteTime)
             {
@@ -1569,14 +1569,14 @@ namespace ixvatro.synclient.winform.component
                 //Md5不同  修改过  
                 if (!dbItem.Md5.Equals(tmptLocalFileMd5, StringComparison.OrdinalIgnoreCase))
                 {
-                    syncChangeType |= SyncChangeType.CONFLICT_SAME;
+                    syncChangeType |= SyncChangeType.LocalModify;
                 }
 
             }
 
             if (!dbItem.Md5.Equals(svrItem.MD5, StringComparison.OrdinalIgnoreCase))
             {
-                syncChangeType |= SyncChangeType.SERV_UPDATE;
+                syncChangeType |= SyncChangeType.ServerModify;
             }
 
             return syncChangeType;
@@ -1601,7 +1601,7 @@ namespace ixvatro.synclient.winform.component
                 dbEntry.Md5 = localMd5;
             }
             localFile.Refresh();
-            Repository repo = fileEntryType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo() : MyCache.GetEnterpriseRepo();
+            Repository repo = fileEntryType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo() : MyCache.GetEnterpriseRepo();
             // Any older row with the same physical id is removed first, so a file that moved or
             // was renamed keeps a single row.
             repo.DeleteByphId(dbEntry.PhysicalId);
@@ -1617,7 +1617,7 @@ namespace ixvatro.synclient.winform.component
             localFolder.Refresh();
             dbEntry.LastWriteTime = localFolder.LastWriteTime;
 
-            Repository repo = fileEntryType == FileEntityType.PERSONAL ? MyCache.GetPersonalRepo() : MyCache.GetEnterpriseRepo();
+            Repository repo = fileEntryType == FileEntityType.PersonalFile ? MyCache.GetPersonalRepo() : MyCache.GetEnterpriseRepo();
             repo.Replace(dbEntry);
         }
 
@@ -1626,7 +1626,7 @@ namespace ixvatro.synclient.winform.component
             , FileNewDTO svrItem, SyncChangeType changeType, string localFileMd5, bool ignoreSame, bool isCommandApp)
         {
             TaskEntity task = DtoConverter.ToTaskEntry(svrItem);
-            task.SyncType = SyncMode.TOCLOUD;
+            task.SyncType = SyncMode.Upload;
             task.FileName = localFile.Name;
             task.Path = localFile.FullName;
             task.IgnoreSame = ignoreSame;
@@ -1641,7 +1641,7 @@ namespace ixvatro.synclient.winform.component
             task.FileSize = localFile.Length;
             task.FileType = fileEntryType;
             task.ChangeType = changeType;
-            if (SyncChangeType.LOCAL_NEW == changeType)
+            if (SyncChangeType.LocalNew == changeType)
             {
 
                 // A new upload starts with an empty FileGuid.

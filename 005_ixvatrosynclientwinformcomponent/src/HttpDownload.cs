@@ -8,11 +8,8 @@ using ixvatro.synclient.repository.model;
 using ixvatro.component;
 using Newtonsoft.Json.Linq;
 using System.Threading;
-using ixvatro.synclient.logic;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.repository;
-using ixvatro.synclient.repository.logic;
-using ixvatro.synclient.repository.model.param;
 
 namespace ixvatro.synclient.winform.component
 {
@@ -90,7 +87,7 @@ namespace ixvatro.synclient.winform.component
                                     byte[] results = new byte[bufferSize];
                                     // Pause is checked before each read. The partial file is kept,
                                     // and its length becomes the resume point on the next call.
-                                    if (task != null && task.TaskStatus == TaskStatus.暂停)
+                                    if (task != null && task.TaskStatus == TaskStatus.Pause)
                                         break;
                                     // 正在下载
                                     int size = objBufferedStream.Read(results, 0, results.Length);

@@ -5,12 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using ixvatro.synclient.domain.service;
+using ixvatro.synclient.domain;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.repository.model;
-using ixvatro.synclient.repository.File;
 using ixvatro.component.crypto;
-using ixvatro.component.winform.form;
-using ixvatro.synclient.domain.model.share;
 using ixvatro.synclient.domain.model.param;
 using Newtonsoft.Json;
 using System.Windows.Forms;
@@ -99,11 +97,17 @@ namespace ixvatro.synclient.winform.component
 
             //上传队列执行线程
             CommandUpSyncWorker = new BackgroundWorker();
+            CommandUpSyncWorker.WorkerSupportsCancellation = true;
             CommandUpSyncWorker.DoWork += CommandUpSyncWorker_DoWork;
+            PerUploadWorker = CommandUpSyncWorker;
+            EntUploadWorker = CommandUpSyncWorker;
 
             //下载队列执行线程
             CommandDownSyncWorker = new BackgroundWorker();
+            CommandDownSyncWorker.WorkerSupportsCancellation = true;
             CommandDownSyncWorker.DoWork += CommandDownSyncWorker_DoWork;
+            PerDownloadWorker = CommandDownSyncWorker;
+            EntDownloadWorker = CommandDownSyncWorker;
 
             //删除队列执行线程
             CommandDeleteSyncWorker = new BackgroundWorker();
@@ -139,7 +143,7 @@ namespace ixvatro.synclient.winform.component
                 {
                     LogHelper.WriterLog(LogHelper.LogType.INFO, "MainHelper_CommandDeleteSyncWorker_DoWork", "删除线程开始");
                     MyCache.isDeleteSync = true;
-                    List<TaskEntity> cmDList = MyCache.GetTaskQueue().GetAllCommandTask(SyncMode.FileDelete);
+                    List<TaskEntity> cmDList = MyCache.GetTaskQueue().GetAllCommandTask(SyncMode.Delete);
                     if (cmDList != null)
                     {
                         foreach (TaskEntity task in cmDList)
@@ -152,7 +156,7 @@ namespace ixvatro.synclient.winform.component
                             }
                             // Tasks ended by the user stay in the queue untouched; ReplaceTask
                             // persists every other task's new status.
-                            if (task.TaskStatus != TaskStatus.TaskEnd)
+                            if (task.TaskStatus != TaskStatus.Pause)
                             {
                                 MyCache.GetTaskQueue().Start(task);
 
@@ -180,7 +184,7 @@ namespace ixvatro.synclient.winform.component
                 {
                     LogHelper.WriterLog(LogHelper.LogType.INFO, "MainHelper_CommandDownSyncWorker_DoWork", "下载线程开始");
                     MyCache.isDownSync = true;
-                    List<TaskEntity> cmDList = MyCache.GetTaskQueue().GetAllCommandTask(SyncMode.DownLoadFile);
+                    List<TaskEntity> cmDList = MyCache.GetTaskQueue().GetAllCommandTask(SyncMode.Download);
                     if (cmDList != null)
                     {
                         foreach (TaskEntity task in cmDList)
@@ -189,7 +193,7 @@ namespace ixvatro.synclient.winform.component
                             {
                                 break;
                             }
-                            if (task.TaskStatus != TaskStatus.TaskEnd)
+                            if (task.TaskStatus != TaskStatus.Pause)
                             {
                                 MyCache.GetTaskQueue().Start(task);
 
@@ -243,7 +247,7 @@ namespace ixvatro.synclient.winform.component
             {
                 // Newly found tasks are moved to waiting before the delete worker runs, so the
                 // queues pick them up.
-                MyCache.GetTaskQueue().RestNewTask(TaskStatus.TaskWaiting);       
+                MyCache.GetTaskQueue().RestNewTask(TaskStatus.Wait);       
                 CommandDeleteSyncWorker.RunWorkerAsync();
                 MyCache.isAllStarSync = false;
             }
@@ -258,7 +262,7 @@ namespace ixvatro.synclient.winform.component
                 {
                     LogHelper.WriterLog(LogHelper.LogType.INFO, "MainHelper_CommandUpSyncWorker_DoWork", "上传线程开始");
                     MyCache.isUpSync = true;
-                    List<TaskEntity> cmUList = MyCache.GetTaskQueue().GetAllCommandTask(SyncMode.UpLoadFile);
+                    List<TaskEntity> cmUList = MyCache.GetTaskQueue().GetAllCommandTask(SyncMode.Upload);
                     if (cmUList != null)
                     {
                         foreach (TaskEntity task in cmUList)
@@ -267,7 +271,7 @@ namespace ixvatro.synclient.winform.component
                             {
                                 break;
                             }
-                            if (task.TaskStatus != TaskStatus.TaskEnd)
+                            if (task.TaskStatus != TaskStatus.Pause)
                             {
                                 try
                                 {
@@ -281,7 +285,7 @@ namespace ixvatro.synclient.winform.component
                                 }
                                 catch (Exception ex)
                                 {
-                                    task.TaskStatus = TaskStatus.TaskFail;
+                                    task.TaskStatus = TaskStatus.Failed;
                                     LogHelper.WriterLog(LogHelper.LogType.ERROR, "MainHelper_CommandUpSyncWorker_DoWork", "文件上传调用接口返回异常：" + ex.Message);
                                 }
                             }
@@ -308,11 +312,11 @@ namespace ixvatro.synclient.winform.component
         {
             switch (task.ChangeType)
             {
-                case SyncChangeType.Add:
-                case SyncChangeType.Modify:
+                case SyncChangeType.LocalNew:
+                case SyncChangeType.LocalModify:
                     Upload(task);
                     break;
-                case SyncChangeType.Conflict:
+                case SyncChangeType.ConflictFile:
                     // Unless IgnoreSame is set, a conflict prompts the user for a new name. The
                     // dialog can mark the task failed to skip the upload.
                     if (!task.IgnoreSame)
@@ -320,7 +324,7 @@ namespace ixvatro.synclient.winform.component
                         FrmRename fun = new FrmRename(task);
                         fun.ShowDialog();
                     }
-                    if (task.TaskStatus != TaskStatus.TaskFail)
+                    if (task.TaskStatus != TaskStatus.Failed)
                     {
                         Upload(task);
                     }
@@ -363,11 +367,11 @@ namespace ixvatro.synclient.winform.component
                         result = false;
 
                         //改同步类型
-                        task.SyncType = SyncMode.None;
+                        task.SyncType = SyncMode.Init;
                         //改变更类型
-                        task.ChangeType = SyncChangeType.Add;
+                        task.ChangeType = SyncChangeType.LocalNew;
                         //改任务状态
-                        task.TaskStatus = TaskStatus.TaskIgnore;
+                        task.TaskStatus = TaskStatus.Ignore;
                         //错误或忽略提示
                         task.TaskErrInfo = "文件大小不能大于"+FileSize.Format(32212254717)+"小于1KB";
                     }
@@ -376,11 +380,11 @@ namespace ixvatro.synclient.winform.component
                         result = false;
 
                         //改同步类型
-                        task.SyncType = SyncMode.None;
+                        task.SyncType = SyncMode.Init;
                         //改变更类型
-                        task.ChangeType = SyncChangeType.Add;
+                        task.ChangeType = SyncChangeType.LocalNew;
                         //改任务状态
-                        task.TaskStatus = TaskStatus.TaskIgnore;
+                        task.TaskStatus = TaskStatus.Ignore;
                         //错误或忽略提示
                         task.TaskErrInfo = "免费用户上传文件不能超过100MB";
                     }
@@ -396,7 +400,7 @@ namespace ixvatro.synclient.winform.component
                             if (string.IsNullOrEmpty(task.FileMd5))
                             {
                                 result = false;
-                                task.TaskStatus = TaskStatus.TaskFail;
+                                task.TaskStatus = TaskStatus.Failed;
                                 task.TaskErrInfo = "上传失败：计算MD5错误";
                             }
                         }
@@ -405,11 +409,11 @@ namespace ixvatro.synclient.winform.component
                 else
                 {
                     //改同步类型
-                    task.SyncType = SyncMode.None;
+                    task.SyncType = SyncMode.Init;
                     //改变更类型
-                    task.ChangeType = SyncChangeType.Add;
+                    task.ChangeType = SyncChangeType.LocalNew;
                     //改任务状态
-                    task.TaskStatus = TaskStatus.TaskIgnore;
+                    task.TaskStatus = TaskStatus.Ignore;
                     //错误或忽略提示
                     task.TaskErrInfo = "找不到文件";
                 }
@@ -417,11 +421,11 @@ namespace ixvatro.synclient.winform.component
             else
             {
                 //改同步类型
-                task.SyncType = SyncMode.None;
+                task.SyncType = SyncMode.Init;
                 //改变更类型
-                task.ChangeType = SyncChangeType.Add;
+                task.ChangeType = SyncChangeType.LocalNew;
                 //改任务状态
-                task.TaskStatus = TaskStatus.TaskIgnore;
+                task.TaskStatus = TaskStatus.Ignore;
                 //错误或忽略提示
                 task.TaskErrInfo = "文件名长度大于60字符";
             }
@@ -429,9 +433,9 @@ namespace ixvatro.synclient.winform.component
             if (!result)
             {
                 // Ignore and Fail from the checks above are kept; any other status becomes Fail.
-                if (task.TaskStatus != TaskStatus.TaskIgnore && task.TaskStatus != TaskStatus.TaskFail)
+                if (task.TaskStatus != TaskStatus.Ignore && task.TaskStatus != TaskStatus.Failed)
                 {
-                    task.TaskStatus = TaskStatus.TaskFail;
+                    task.TaskStatus = TaskStatus.Failed;
                 }
                 LogHelper.WriterLog(LogHelper.LogType.ERROR, "MainHelper_FileCheckInfo", "文件检测失败：" + task.TaskErrInfo);
             }
@@ -450,9 +454,9 @@ namespace ixvatro.synclient.winform.component
                     FileInfo localFileInfo = new FileInfo(task.Path);
                     if (!localFileInfo.Exists)
                     {                              
-                        task.SyncType = SyncMode.None;
-                        task.ChangeType = SyncChangeType.Add;
-                        task.TaskStatus = TaskStatus.TaskIgnore;
+                        task.SyncType = SyncMode.Init;
+                        task.ChangeType = SyncChangeType.LocalNew;
+                        task.TaskStatus = TaskStatus.Ignore;
                         task.TaskErrInfo = "找不到文件";
                         LogHelper.WriterLog(LogHelper.LogType.ERROR, "MainHelper_Upload", "上传" + task.FileName + "失败：找不到文件");
                     }
@@ -506,7 +510,7 @@ namespace ixvatro.synclient.winform.component
                         }
                         // TaskEnd here means the user stopped it mid-transfer; the status is left
                         // as TaskEnd instead of being judged by size.
-                        if (task.TaskStatus != TaskStatus.TaskEnd)
+                        if (task.TaskStatus != TaskStatus.Pause)
                         {
                             // Success is recorded only when the server confirms the full byte
                             // count; otherwise the status stays as Start set it.
@@ -515,19 +519,19 @@ namespace ixvatro.synclient.winform.component
                                 task.Progress = 100;
                                 FileSyncLogic.UpdateLocalDb(uploadDto, localFileInfo, task.FileType, uploadDto.MD5, folderId);
                                 task.TaskErrInfo = "上传成功";
-                                task.TaskStatus = TaskStatus.TaskSuccess;
+                                task.TaskStatus = TaskStatus.Complete;
                             }
                         }
                         else
                         {
-                            task.TaskStatus = TaskStatus.TaskEnd;
+                            task.TaskStatus = TaskStatus.Pause;
                         }
                     }
                 }
                 //后台返回信息
                 catch (ServiceException e)
                 {
-                    task.TaskStatus = TaskStatus.TaskFail;
+                    task.TaskStatus = TaskStatus.Failed;
                     switch (e.Message)
 		            {
 			            case "errorNoPermission":
@@ -535,12 +539,12 @@ namespace ixvatro.synclient.winform.component
                             break;
                         case "errorNoSpace":
                         case "errorFolderSpaceOver":
-                            task.SyncType = SyncMode.None;
+                            task.SyncType = SyncMode.Init;
                             task.TaskErrInfo = "空间不足";
                             LogHelper.WriterLog(LogHelper.LogType.ERROR, "MainHelper_Upload", "上传失败，使用空间不足" + JsonConvert.SerializeObject(task));
                             break;
                         case "errorFileTooLarge":
-                            task.SyncType = SyncMode.None;
+                            task.SyncType = SyncMode.Init;
                             task.TaskErrInfo = " 文件超过最大限制";
                             LogHelper.WriterLog(LogHelper.LogType.ERROR, "MainHelper_Upload", "上传失败，超过最大限制" + JsonConvert.SerializeObject(task));
                             break;
@@ -567,7 +571,7 @@ namespace ixvatro.synclient.winform.component
             {
                 switch (task.ChangeType)
                 {
-                    case SyncChangeType.Delete:
+                    case SyncChangeType.ServerDelete:
                         LogHelper.WriterLog(LogHelper.LogType.INFO, "MainHelper_FileDelete", "文件本地删除开始:" + JsonConvert.SerializeObject(task));
                         if (!task.IsFolder)
                         {
@@ -583,9 +587,9 @@ namespace ixvatro.synclient.winform.component
                         {
                             MyCache.GetTaskQueue().DeleteSyncFolder(task.FileId);
                         }
-                        task.TaskStatus = TaskStatus.TaskSuccess;
+                        task.TaskStatus = TaskStatus.Complete;
                         break;
-                    case SyncChangeType.DeleteCloud:
+                    case SyncChangeType.LocalDelete:
                         LogHelper.WriterLog(LogHelper.LogType.INFO, "MainHelper_FileDelete", "文件云端删除开始:" + JsonConvert.SerializeObject(task));
                         FileParam fileParam = new FileParam();
                         fileParam.fileId = task.FileId;
@@ -594,18 +598,18 @@ namespace ixvatro.synclient.winform.component
                         fileList.Add(fileParam);
                         if (FileSvr.DeleteFile(fileList, DtoConverter.ToFileType(task.FileType), task.ShareId))
                         { 
-                           task.TaskStatus = TaskStatus.TaskSuccess;
+                           task.TaskStatus = TaskStatus.Complete;
                         }
                         else
                         {
-                            task.TaskStatus = TaskStatus.TaskFail;
+                            task.TaskStatus = TaskStatus.Failed;
                         }
                         break;
                 }
                 // The local DB record is removed even when the cloud delete returned false, since
                 // only exceptions skip this.
                 LogHelper.WriterLog(LogHelper.LogType.INFO, "MainHelper_FileDelete", "删除本地数据库记录开始");
-                if (task.FileType == FileEntityType.Personal)
+                if (task.FileType == FileEntityType.PersonalFile)
                 {
                     MyCache.GetPersonalRepo().DeleteFileList(task.IsFolder, task.FileId, true);
                 }
@@ -619,7 +623,7 @@ namespace ixvatro.synclient.winform.component
             }
             catch (Exception ex)
             {
-                task.TaskStatus = TaskStatus.TaskFail;
+                task.TaskStatus = TaskStatus.Failed;
                 LogHelper.WriterLog(LogHelper.LogType.ERROR, "MainHelper_FileDelete", "删除文件或文件失败" + JsonConvert.SerializeObject(task) + "异常信息：" + ex.Message);
             }
         }
@@ -641,7 +645,7 @@ namespace ixvatro.synclient.winform.component
                 {
                     foreach (SyncFolderEntity syncFolder in syncList)
                     {
-                        string rootPath = syncFolder.fileType == FileEntityType.Enterprise ? MyCache.GetEnterpriseFolder().FullName : MyCache.GetPersonalFolder().FullName;
+                        string rootPath = syncFolder.fileType == FileEntityType.EnterpriseFile ? MyCache.GetEnterpriseFolder().FullName : MyCache.GetPersonalFolder().FullName;
                         // Folder ids 1–3 map to the root itself; other ids sit one level below it
                         // by name.
                         if (syncFolder.FolderId > 3)
@@ -655,11 +659,11 @@ namespace ixvatro.synclient.winform.component
                     }
                 }
                //扫描个人文件            
-                List<SyncFolderEntity> syncFolderList = MyCache.GetTaskQueue().GetAllSyncFolderByType(FileEntityType.Personal);
+                List<SyncFolderEntity> syncFolderList = MyCache.GetTaskQueue().GetAllSyncFolderByType(FileEntityType.PersonalFile);
                 ForeachSyncFolderList(syncFolderList);
 
               //扫描企业文件           
-                List<SyncFolderEntity> syncEntFolderList = MyCache.GetTaskQueue().GetAllSyncFolderByType(FileEntityType.Enterprise);
+                List<SyncFolderEntity> syncEntFolderList = MyCache.GetTaskQueue().GetAllSyncFolderByType(FileEntityType.EnterpriseFile);
                 ForeachSyncFolderList(syncEntFolderList);
             }
             catch (Exception ex)
@@ -687,7 +691,7 @@ namespace ixvatro.synclient.winform.component
                         long shareId = 0;
 
                         //区分个人与企业根目录
-                        if (syncFolder.fileType == FileEntityType.Enterprise)
+                        if (syncFolder.fileType == FileEntityType.EnterpriseFile)
                         {
                             rootPath = MyCache.GetEnterpriseFolder().FullName;
                             localFolderParh = CombineUnderRoot(MyCache.GetEnterpriseFolder().FullName, syncFolderName);
@@ -751,7 +755,7 @@ namespace ixvatro.synclient.winform.component
                                     else//看云端云盘文件是否改名
                                     {
                                         FileEntity fe = null;
-                                        if (syncFolder.fileType == FileEntityType.Enterprise)
+                                        if (syncFolder.fileType == FileEntityType.EnterpriseFile)
                                         {
                                             fe = MyCache.GetEnterpriseRepo().GetFileById(syncFolder.FolderId);
                                         }
@@ -813,7 +817,7 @@ namespace ixvatro.synclient.winform.component
                                 if (errorMsg == "errorFileDeleted")
                                 {
                                     long folderId = 1;
-                                    if (syncFolder.fileType == FileEntityType.Personal)
+                                    if (syncFolder.fileType == FileEntityType.PersonalFile)
                                     {
                                         folderId = 2;
                                     }
@@ -830,7 +834,7 @@ namespace ixvatro.synclient.winform.component
                                     
                                     //创建删除本地目录的任务   
                                     //删除任务将不由分析线程分析，而是在分析结束后删除线程单线程分析，并且执行删除任务
-                                    fileSyncLogic.AddParentTask(folderId, syncFolder.fileType, syncFolder.FolderId, syncFolder.FolderName, SyncMode.FileDelete, SyncChangeType.Delete, true, 0, localFolderParh, 0, 0, "删除本地目录", shareId);
+                                    fileSyncLogic.AddParentTask(folderId, syncFolder.fileType, syncFolder.FolderId, syncFolder.FolderName, SyncMode.Delete, SyncChangeType.ServerDelete, true, 0, localFolderParh, 0, 0, "删除本地目录", shareId);
                                 }
                                 else
                                 {
@@ -909,7 +913,7 @@ namespace ixvatro.synclient.winform.component
 
                 HttpDownload.DownloadFile(downloadFile, DomainCache.UploadBaseUrl + downloadTask.DownLoadUrl, downloadTask);
 
-                if (downloadTask.TaskStatus != TaskStatus.TaskEnd)
+                if (downloadTask.TaskStatus != TaskStatus.Pause)
                 {
                     FileInfo downloadFileInfo = null;
                     downloadFileInfo = new FileInfo(downloadFile);
@@ -973,23 +977,23 @@ namespace ixvatro.synclient.winform.component
 
             if (!result)
             {
-                if (downloadTask.TaskStatus != TaskStatus.TaskEnd)
+                if (downloadTask.TaskStatus != TaskStatus.Pause)
                 {
                     //解决断开续传userCancel进度满了重新下载
                     if (File.Exists(downloadFile))
                     {
                         File.Delete(downloadFile);
                     }
-                    downloadTask.TaskStatus = TaskStatus.TaskFail;
+                    downloadTask.TaskStatus = TaskStatus.Failed;
                 }
                 else
                 {
-                    downloadTask.TaskStatus = TaskStatus.TaskEnd;
+                    downloadTask.TaskStatus = TaskStatus.Pause;
                 }
             }
             else
             {
-                downloadTask.TaskStatus = TaskStatus.TaskSuccess;
+                downloadTask.TaskStatus = TaskStatus.Complete;
             }
             return result;
         }
@@ -1052,7 +1056,7 @@ namespace ixvatro.synclient.winform.component
                     while (true)
                     {
                         //如果任务已经暂停则终止  
-                        if (taskEntity.TaskStatus == TaskStatus.TaskEnd)
+                        if (taskEntity.TaskStatus == TaskStatus.Pause)
                         {
                             if (sw != null)
                             {
@@ -1522,7 +1526,7 @@ namespace ixvatro.synclient.winform.component
         /// </summary>
         public void StartWorker(FileEntityType fileType)
         {
-            if (fileType == FileEntityType.Personal)//个人工作线程
+            if (fileType == FileEntityType.PersonalFile)//个人工作线程
             {
                 if (!this.PerDownloadWorker.IsBusy)
                 {
@@ -1570,7 +1574,7 @@ namespace ixvatro.synclient.winform.component
             else
             {
                 MyCache.GetTaskQueue().RestartPersonalTask();
-                StartWorker(FileEntityType.Personal);
+                StartWorker(FileEntityType.PersonalFile);
             }
             
         }
@@ -1599,7 +1603,7 @@ namespace ixvatro.synclient.winform.component
             else
             {
                 MyCache.GetTaskQueue().RestartEnterpriseTask();
-                StartWorker(FileEntityType.Enterprise);
+                StartWorker(FileEntityType.EnterpriseFile);
             }
            
         }

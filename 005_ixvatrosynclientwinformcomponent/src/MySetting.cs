@@ -1,21 +1,14 @@
 using System;
-using INIFileParser.Model;
 using ixvatro.component;
 
 using System.Windows.Forms;
 using ixvatro.component.crypto;
-using Telerik.WinControls.UI;
-using ixvatro.synclient.logic;
-using ixvatro.synclient.repository.logic;
 using ixvatro.synclient.domain;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.domain.service;
-using ixvatro.synclient.winform.forms;
 using ixvatro.synclient.repository;
 using ixvatro.synclient.repository.model;
-using ixvatro.synclient.repository.model.param;
 using Newtonsoft.Json;
-using ixvatro.synclient.repository.model.page;
 
 namespace ixvatro.synclient.winform.component
 {

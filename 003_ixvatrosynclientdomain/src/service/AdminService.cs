@@ -1,4 +1,3 @@
-using ixvatro.synclient.rest;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.domain.model.param;
 using ixvatro.synclient.domain.status;

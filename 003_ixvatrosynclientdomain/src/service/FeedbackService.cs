@@ -2,7 +2,6 @@ using System;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.domain.model.param;
 using ixvatro.synclient.domain.model;
-using ixvatro.synclient.rest;
 using RestSharp;
 
 namespace ixvatro.synclient.domain.service

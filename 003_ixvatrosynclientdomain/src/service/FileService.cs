@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ixvatro.synclient.domain.model;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.domain.model.param;
-using ixvatro.synclient.rest;
 using RestSharp;
 using ixvatro.component;
 

@@ -1,6 +1,5 @@
 using System;
 using ixvatro.synclient.domain.model.dto;
-using ixvatro.synclient.rest;
 using ixvatro.component;
 
 namespace ixvatro.synclient.domain.service

@@ -84,8 +84,7 @@ namespace ixvatro.synclient.domain.service
         /// </summary>
         public bool Logout()
         {
-            // Note that this posts to the Logon URL constant, not Logout.
-            var request = RequestBuilder.CreatePostRequest(UserUrl.Logon);
+            var request = RequestBuilder.CreatePostRequest(UserUrl.Logout);
             var response = Execute<BaseDTO<string>>(request, DomainCache.AppBaseUrl);
             // Anything other than statusCode "OK" is logged and raised as ApplicationException.
             if ("OK" == response.statusCode)
@@ -103,14 +102,7 @@ namespace ixvatro.synclient.domain.service
         /// </summary>
         public SimpleEntDTO GetEnterpriseInfo()
         {
-            long clientTime = DateHelper.LocaTimeTojavaDate(DateTime.Now);
             var request = RequestBuilder.CreateGetRequest(UserUrl.GetEnterpriseInfo);
-            var param = new LogonParam();
-            param.clientTime = clientTime;
-
-            // The body is attached to a GET request built by CreateGetRequest.
-            request.AddBody(param);
-
             var response = Execute<BaseDTO<SimpleEntDTO>>(request, DomainCache.AppBaseUrl);
             ServiceExceptions.ReDataIsOK(response.statusCode, "UserService_GetEnterpriseInfo");
             return response.data;

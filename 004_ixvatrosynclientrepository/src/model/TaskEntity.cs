@@ -476,7 +476,12 @@ namespace ixvatro.synclient.repository.model
         /// <summary>
         /// 任务失败
         /// </summary>
-        Failed
+        Failed,
+        
+        /// <summary>
+        /// 忽略，不执行（文件不支持上传、名称过长等）
+        /// </summary>
+        Ignore
     }
     
 }

@@ -1,32 +1,6 @@
 namespace ixvatro.synclient.winform.component.UserContrl
 {
     /// <summary>
-    /// CheckBox状态
-    /// </summary>
-    public enum CheckBoxState
-    {
-        /// <summary>
-        /// 无一个选中 (在Style3不可运行)
-        /// </summary>
-        None = 0,
-
-        /// <summary>
-        /// 单选未选中
-        /// </summary>
-        Unchecked = 1,
-
-        /// <summary>
-        /// 单选选中
-        /// </summary>
-        Checked = 2,
-
-        /// <summary>
-        /// 处于不确定状态(在Style3不可运行)
-        /// </summary>
-        Indeterminate = 3,
-    }
-
-    /// <summary>
     /// CheckBox样式
     /// </summary>
     public enum CheckStyle

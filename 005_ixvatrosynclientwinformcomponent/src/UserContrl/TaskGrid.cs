@@ -7,10 +7,6 @@ using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using ixvatro.component;
 using ixvatro.synclient.winform.component;
-using ixvatro.synclient.winform.services;
-using ixvatro.synclient.configuration;
-using ixvatro.synclient.web;
-using ixvatro.synclient.repository.interfaces;
 using ixvatro.synclient.repository.model;
 using ixvatro.synclient.domain;
 
@@ -196,6 +192,46 @@ namespace ixvatro.synclient.winform.component.UserContrl
             catch (Exception ex)
             {
                 LogHelper.WriterLog(LogHelper.LogType.ERROR, "TaskGrid_radTaskGrid_ViewCellFormatting", "加载队列列表列失败：" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 事件：单元格格式化-状态列显示任务状态图标
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void radTaskGrid_CellFormatting(object sender, CellFormattingEventArgs e)
+        {
+            try
+            {
+                // The status column shows the icon NewMethod picks for the task's state. A missing
+                // icon file throws and the cell stays without an image.
+                if (e.Column.Name == "StatusIma")
+                {
+                    TaskEntity task = (TaskEntity)e.Row.DataBoundItem;
+                    string imaPath = NewMethod(task.StatusIma, task.TaskStatus.ToString());
+                    e.CellElement.Image = Image.FromFile(imaPath.Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriterLog(LogHelper.LogType.ERROR, "TaskGrid_radTaskGrid_CellFormatting", "加载任务状态图标失败：" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 事件：点击任务行-设置该任务类型的执行标志
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void radTaskGrid_CellClick(object sender, GridViewCellEventArgs e)
+        {
+            // A click on a task row raises the work flag for the task's mode (Download, Upload or
+            // Delete).
+            if (e.Row is GridViewDataRowInfo)
+            {
+                TaskEntity task = (TaskEntity)e.Row.DataBoundItem;
+                SetRunWork(task.SyncType.ToString());
             }
         }
 

@@ -60,5 +60,10 @@ namespace ixvatro.synclient.domain.model.param
         /// </summary>
         Sync,
 
+        /// <summary>
+        /// 元数据：列出文件夹下的文件及文件夹
+        /// </summary>
+        METADATA,
+
     };
 }
