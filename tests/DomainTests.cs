@@ -45,7 +45,7 @@ namespace ixvatro.Tests
             Directory.Delete(data, true);
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace ixvatro.Tests
 {
+    [Collection("DomainCache")]
     public class WinformTests
     {
         // Writes all four INI files where FormHelper.GetIxvatroRoot points (beside the test assembly),
