@@ -687,8 +687,8 @@ namespace ixvatro.synclient.repository
         /// </summary>
         public void RestartEnterpriseTask()
         {
-            // Every enterprise task is set back to NewTask, which makes it eligible for
-            // GetTaskByType again. No commit is made here.
+            // Every enterprise task is set back to Wait, which makes it eligible for
+            // GetAllCommandTask, and so for the queue workers, again. No commit is made here.
             var selectTask = from i in TaskTable
                              select new { Key = i, task = i.Value } into i
                              where i.task.FileType == FileEntityType.EnterpriseFile
@@ -697,7 +697,7 @@ namespace ixvatro.synclient.repository
             {
                 foreach (var task in selectTask)
                 {
-                    task.TaskStatus = TaskStatus.NewTask;
+                    task.TaskStatus = TaskStatus.Wait;
                 }
             }
         }
@@ -706,8 +706,8 @@ namespace ixvatro.synclient.repository
         /// </summary>
         public void RestartPersonalTask()
         {
-            // Every personal task is set back to NewTask, which makes it eligible for
-            // GetTaskByType again. No commit is made here.
+            // Every personal task is set back to Wait, which makes it eligible for
+            // GetAllCommandTask, and so for the queue workers, again. No commit is made here.
             var selectTask = from i in TaskTable
                              select new { Key = i, task = i.Value } into i
                              where i.task.FileType == FileEntityType.PersonalFile
@@ -716,7 +716,7 @@ namespace ixvatro.synclient.repository
             {
                 foreach (var task in selectTask)
                 {
-                    task.TaskStatus = TaskStatus.NewTask;
+                    task.TaskStatus = TaskStatus.Wait;
                 }
             }
         }

@@ -1340,7 +1340,7 @@ namespace ixvatro.synclient.winform.component
             {
                 FileNewDTO dto = _fileService.NewFolder(parentId, newFolderName
                 , DtoConverter.ToFileType(fileType), shareId);
-                FileEntity entry = DtoConverter.ToFileEntry(dto, parentId);
+                FileEntity entry = DtoConverter.ToFileEntry(dto, oldFolderID);
                 entry.Path = curPath;
                 if (fileType == FileEntityType.PersonalFile)
                 {

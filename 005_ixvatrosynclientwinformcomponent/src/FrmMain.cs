@@ -13,12 +13,15 @@ namespace ixvatro.synclient.winform
 {
     /// <summary>
     /// 主窗口: signs in with the account saved in ClientUser.ini, fills the sync-folder table,
-    /// shows the task queue and runs a sync at start and every AutoSyncTime minutes.
+    /// shows the task queue and runs a sync at start and every AutoSyncTime minutes. 同步 starts a
+    /// sync, pauses the running transfers, or resumes them.
     /// </summary>
     public class FrmMain : Form
     {
         private readonly TaskGrid taskGrid = new TaskGrid { Dock = DockStyle.Fill };
+        private readonly FrmBtnNoFocus syncButton = new FrmBtnNoFocus { Text = "同步", Dock = DockStyle.Top };
         private readonly Timer syncTimer = new Timer();
+        private readonly Timer workTimer = new Timer { Interval = 500 };
 
         public MainHelper Helper { get; private set; }
 
@@ -27,6 +30,9 @@ namespace ixvatro.synclient.winform
             Text = "synclient - " + MySetting.GetAccount();
             ClientSize = new Size(760, 480);
             Controls.Add(taskGrid);
+            Controls.Add(syncButton);
+            syncButton.Click += (s, a) => SyncCommand();
+            workTimer.Tick += (s, a) => StartClickedWork();
             Load += FrmMain_Load;
             FormClosing += FrmMain_FormClosing;
         }
@@ -46,6 +52,7 @@ namespace ixvatro.synclient.winform
             syncTimer.Interval = Math.Max(1, MySetting.GetAutoSyncTime()) * 60000;
             syncTimer.Tick += (s, a) => StartSync();
             syncTimer.Start();
+            workTimer.Start();
             StartSync();
         }
 
@@ -79,11 +86,64 @@ namespace ixvatro.synclient.winform
             Helper.CommandDownSyncWorker.RunWorkerCompleted += (s, a) => ShowTasks();
         }
 
+        /// <summary>
+        /// 定时同步: each pass starts from an empty task table; a paused space waits for 同步.
+        /// </summary>
         private void StartSync()
         {
+            if (!Helper.workerRun() && !IsPaused())
+            {
+                MyCache.GetTaskQueue().TaskCler();
+                Helper.StartSyncScan();
+            }
+        }
+
+        private bool IsPaused()
+        {
+            return Helper.GetPersonalSyncStatus() == SyncStatus.Pause || Helper.GetEnterpriseSyncStatus() == SyncStatus.Pause;
+        }
+
+        /// <summary>
+        /// 同步: resumes the paused spaces; otherwise a start-all request, which scans and runs the
+        /// queue when idle and pauses both spaces while transfers run.
+        /// </summary>
+        public void SyncCommand()
+        {
+            if (IsPaused())
+            {
+                if (Helper.GetPersonalSyncStatus() == SyncStatus.Pause)
+                    Helper.SetPersonalSyncStatus(SyncStatus.Runing);
+                if (Helper.GetEnterpriseSyncStatus() == SyncStatus.Pause)
+                    Helper.SetEnterpriseSyncStatus(SyncStatus.Runing);
+                return;
+            }
+            MyCache.isAllStarSync = true;
             if (!Helper.workerRun())
             {
-                Helper.StartSyncScan();
+                MyCache.GetTaskQueue().TaskCler();
+            }
+            Helper.StartSyncScan();
+        }
+
+        /// <summary>
+        /// Starts the queue worker that a click on a task row asked for (TaskGrid.SetRunWork).
+        /// </summary>
+        private void StartClickedWork()
+        {
+            if (MyCache.isDeleteWork && !Helper.CommandDeleteSyncWorker.IsBusy)
+            {
+                MyCache.isDeleteWork = false;
+                Helper.CommandDeleteSyncWorker.RunWorkerAsync();
+            }
+            if (MyCache.isDownWork && !Helper.CommandDownSyncWorker.IsBusy)
+            {
+                MyCache.isDownWork = false;
+                Helper.CommandDownSyncWorker.RunWorkerAsync();
+            }
+            if (MyCache.isRunUpWork && !Helper.CommandUpSyncWorker.IsBusy)
+            {
+                MyCache.isRunUpWork = false;
+                Helper.CommandUpSyncWorker.RunWorkerAsync();
             }
         }
 
@@ -110,6 +170,7 @@ namespace ixvatro.synclient.winform
         void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
             syncTimer.Stop();
+            workTimer.Stop();
             MyCache.isUpStop = MyCache.isDownStop = MyCache.isDeleteStop = true;
             if (Helper != null)
             {

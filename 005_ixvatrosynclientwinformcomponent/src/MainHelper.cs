@@ -517,7 +517,7 @@ namespace ixvatro.synclient.winform.component
                             if (uploadDto != null && uploadDto.fileSize == localFileInfo.Length)
                             {
                                 task.Progress = 100;
-                                FileSyncLogic.UpdateLocalDb(uploadDto, localFileInfo, task.FileType, uploadDto.MD5, folderId);
+                                FileSyncLogic.UpdateLocalDb(uploadDto, localFileInfo, task.FileType, uploadDto.MD5, task.ParentFolderId);
                                 task.TaskErrInfo = "上传成功";
                                 task.TaskStatus = TaskStatus.Complete;
                             }
@@ -1391,8 +1391,7 @@ namespace ixvatro.synclient.winform.component
                 if (PerUploadWorker != null)
                 {
                     // If any transfer worker is running, the start request pauses both spaces
-                    // instead of scanning. The Per/Ent workers are not created in InitWorker, so
-                    // this path applies only once they are set.
+                    // instead of scanning.
                     if (this.PerUploadWorker.IsBusy || this.PerDownloadWorker.IsBusy || this.EntUploadWorker.IsBusy || this.EntDownloadWorker.IsBusy)
                     {
                         SetEnterpriseSyncStatus(SyncStatus.Pause);
