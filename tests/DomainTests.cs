@@ -202,23 +202,27 @@ namespace ixvatro.Tests
         }
 
         [Fact]
-        public void NonOkStatusFromFeedbackIsApplicationException()
+        public void NonOkStatusFromFeedbackAndLogoutIsApplicationException()
         {
-            // The stand-in takes all feedback, so a one-reply listener plays a server that refuses it.
+            // The stand-in takes all feedback and sign-outs, so a two-reply listener plays a server that
+            // refuses them.
             int port = FreePort();
             var refusing = new HttpListener();
             refusing.Prefixes.Add("http://127.0.0.1:" + port + "/");
             refusing.Start();
-            refusing.BeginGetContext(r =>
+            AsyncCallback refuse = r =>
             {
                 var ctx = refusing.EndGetContext(r);
                 var reply = Encoding.UTF8.GetBytes("{\"statusCode\":\"errorNoPermission\",\"error\":\"no\"}");
                 ctx.Response.ContentType = "application/json";
                 ctx.Response.OutputStream.Write(reply, 0, reply.Length);
                 ctx.Response.Close();
-            }, null);
+            };
+            refusing.BeginGetContext(refuse, null);
+            refusing.BeginGetContext(refuse, null);
             DomainCache.ServerName = "127.0.0.1:" + port;
             Assert.Contains("errorNoPermission", Assert.Throws<ApplicationException>(() => new FeedbackService().InserFeedback("x")).Message);
+            Assert.Contains("UserService.Logout", Assert.Throws<ApplicationException>(() => new UserService().Logout()).Message);
             refusing.Close();
         }
     }

@@ -39,13 +39,13 @@ namespace ixvatro.synclient.domain.service
         }
 
         /// <summary>
-        /// Reads usedSize without checking statusCode. A reply with no data ends in
-        /// NullReferenceException.
+        /// Reads usedSize once statusCode is "OK"; any other status is raised as ServiceException.
         /// </summary>
         public long GetPerDiskUsed()
         {
             var request = RequestBuilder.CreateRequest(DisksiseURL.PersonaldiskUsed);
             var response = this.Execute<BaseDTO<DisksiseDTO>>(request, DomainCache.AppBaseUrl);
+            ixvatro.component.ServiceExceptions.ReDataIsOK(response.statusCode, "DisksiseService_GetPerDiskUsed");
             return response.data.usedSize; 
         }
     }

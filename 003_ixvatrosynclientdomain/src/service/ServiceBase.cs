@@ -145,9 +145,16 @@ namespace ixvatro.synclient.domain.service
                 }
                 client.AddDefaultHeader(ServiceHelp.ApiVersionKey, ServiceHelp.ApiVersion);
                 string resource = request.Resource;
-                // Errors are not checked here at all, and a failed call returns response.Data,
-                // possibly default(T).
+                // Errors are checked as in Execute: a token error sets SysIsOutClose and returns
+                // response.Data, any other failure throws.
                 var response = client.Execute<T>(request);
+                if (response.ErrorException != null)
+                {
+                    if (!IsReDoByCheckTokenError(response.ErrorMessage))
+                    {
+                        throw new Exception(response.ErrorMessage);
+                    }
+                }
                 return response.Data;
             }
 

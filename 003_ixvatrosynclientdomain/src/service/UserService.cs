@@ -92,7 +92,7 @@ namespace ixvatro.synclient.domain.service
                 return true;
             }
             string errorMessage = string.Format("服务调用返回异常！ 服务名称：{0}， 服务返回错误码： {1}， 错误消息： {2}"
-                , "UserService.Logon", response.statusCode, response.error);
+                , "UserService.Logout", response.statusCode, response.error);
             Log.Error(errorMessage);
             throw new ApplicationException(errorMessage);
         }
