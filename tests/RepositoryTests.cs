@@ -81,6 +81,25 @@ namespace ixvatro.Tests
             Assert.Equal(@"D:\Sync\Docs\Sub\a.txt", repo.ArchiveTable.Single(i => i.Key == 12).Value.Path);
             repo.Close();
         }
+
+        // A bare file name has no folder to create: both stores open it in the working folder.
+        [Fact]
+        public void BareFileNamesOpenInTheWorkingFolder()
+        {
+            string folder = Directory.CreateDirectory(Path.GetDirectoryName(_path)).FullName;
+            string working = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                Repository.CreateInstance("per.db40").Close();
+                TaskQueue.CreateInstance("TaskQueue.db40").Close();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = working;
+            }
+            Assert.True(File.Exists(Path.Combine(folder, "per.db40")) && File.Exists(Path.Combine(folder, "TaskQueue.db40")));
+        }
     }
 
     public class TaskQueueTests : IDisposable
@@ -164,6 +183,7 @@ namespace ixvatro.Tests
             queue.AddTask(completed);
             queue.AddTask(Task(3, SyncMode.Upload, TaskStatus.Wait));
             queue.Cancel(cancelled);
+            Assert.Equal(cancelled.TaskId, queue.GetLastHistory().TaskId);
             queue.Complete(completed);
             queue = Reopen(queue);
 
@@ -175,6 +195,20 @@ namespace ixvatro.Tests
             queue.TaskCler();
             queue = Reopen(queue);
             Assert.Null(queue.GetHistoryAll());
+            Assert.Null(queue.GetAllTaskList());
+            queue.Close();
+        }
+
+        // A delete notice updates the pending delete of that file, keyed by file id, and queues no task.
+        [Fact]
+        public void DeleteNoticeUpdatesThePendingDelete()
+        {
+            var queue = TaskQueue.CreateInstance(_path);
+            queue.LocaDeleteTask[5] = Task(5, SyncMode.Delete, TaskStatus.Wait);
+            queue.ReceDeleteTask(new TaskEntity { FileId = 5, Version = 3 });
+            queue = Reopen(queue);
+
+            Assert.Equal(3, queue.GetDeleteTaskInfo(5).Version);
             Assert.Null(queue.GetAllTaskList());
             queue.Close();
         }

@@ -33,8 +33,9 @@ namespace ixvatro.synclient.repository
             }
 
             var dir = Path.GetDirectoryName(databaseName);
-            // GetDirectoryName returns null for a root path, which has no folder to create.
-            if (dir != null && !Directory.Exists(dir))
+            // GetDirectoryName returns null for a root path and an empty string for a bare file
+            // name; neither has a folder to create.
+            if (!String.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }

@@ -48,10 +48,9 @@ namespace ixvatro.synclient.repository
                 throw new ArgumentNullException("databaseName");
             }
             // GetDirectoryName returns null for a root path and an empty string for a bare file
-            // name. In the empty case Directory.Exists is false and CreateDirectory throws
-            // ArgumentException.
+            // name; neither has a folder to create.
             string dir = Path.GetDirectoryName(databaseName);
-            if (dir != null && !System.IO.Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !System.IO.Directory.Exists(dir))
             {
                 System.IO.Directory.CreateDirectory(dir);
             }
@@ -110,7 +109,7 @@ namespace ixvatro.synclient.repository
             {
                 newtask = Localist.First();
                 newtask.Version = task.Version; //更新版本号
-                TaskTable.Replace(newtask.TaskId, newtask); //替换
+                LocaDeleteTask.Replace(newtask.FileId, newtask); //替换
             }
             _database.Commit();
         }
@@ -521,8 +520,8 @@ namespace ixvatro.synclient.repository
         public TaskEntity GetLastHistory()
         {
             // Returns the row with the highest key, not necessarily the latest CompleteTime.
-            // Returns null unless history holds more than one row.
-            if (HistoryTable.Count() > 1)
+            // Returns null when history is empty.
+            if (HistoryTable.Count() > 0)
             {
                 return HistoryTable.LastRow.Value;
             }
