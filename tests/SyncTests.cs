@@ -79,6 +79,7 @@ namespace ixvatro.Tests
                 string local = MyCache.GetPersonalFolder().FullName;
                 File.WriteAllText(Path.Combine(local, "small.txt"), "small");
                 File.WriteAllText(Path.Combine(local, "hello.txt"), "hello");
+                File.WriteAllText(Path.Combine(local, "old.txt"), "old");
                 File.WriteAllText(Path.Combine(local, "tool.exe"), "refused");
                 Directory.CreateDirectory(Path.Combine(local, "rootdir"));
                 Directory.CreateDirectory(Path.Combine(local, "docs", "deep"));
@@ -101,10 +102,15 @@ namespace ixvatro.Tests
                 Assert.Equal(big.Length, bigOnServer.fileSize);
                 Assert.Equal(Md5Help.GetMD5(big), bigOnServer.MD5);
 
-                // Changes on both sides: a new server file and folder, a local delete, and server deletes of
-                // a file in a subfolder, of a file and a folder this client made at the root, and of a
-                // subfolder that had tasks in the pass before.
+                // Changes on both sides: a new server file and folder, a local delete, a file renamed and
+                // changed on the server, and server deletes of a file in a subfolder, of a file and a folder
+                // this client made at the root, and of a subfolder that had tasks in the pass before.
                 var files = new FileService();
+                FileNewDTO old = top.Single(f => f.fileName == "old.txt");
+                var renamed = new FileInfo(Path.Combine(temp, "new.txt"));
+                File.WriteAllText(renamed.FullName, "new content");
+                long version = files.Rename(old.fileId, renamed.Name, old.version, Personal, 0).version;
+                files.UploadFile(renamed, 0, Personal, false, FileHelper.GetMD5(renamed.FullName), old.fileId, renamed.Name, 0, version);
                 var fromServer = new FileInfo(Path.Combine(temp, "fromserver.txt"));
                 File.WriteAllText(fromServer.FullName, "from server");
                 files.UploadFile(fromServer, 0, Personal, false, FileHelper.GetMD5(fromServer.FullName), 0, fromServer.Name, 0, 0);
@@ -115,6 +121,8 @@ namespace ixvatro.Tests
                 Pass(form);
 
                 Assert.Equal("from server", File.ReadAllText(Path.Combine(local, "fromserver.txt")));
+                Assert.Equal("new content", File.ReadAllText(Path.Combine(local, "new.txt")));
+                Assert.False(File.Exists(Path.Combine(local, "old.txt")));
                 Assert.True(Directory.Exists(Path.Combine(local, "shared")));
                 Assert.DoesNotContain(ServerFiles(0), f => f.fileName == "small.txt");
                 Assert.True(Directory.Exists(Path.Combine(local, "docs")));
@@ -131,7 +139,8 @@ namespace ixvatro.Tests
         }
 
         // With AutoSync off, 同步 runs the queue; pressed during a transfer it pauses both spaces, and
-        // pressed again it resumes them. A work flag raised from the task grid starts its worker.
+        // pressed again it resumes them, the block record going on from where it was. A work flag
+        // raised from the task grid starts its worker.
         [Fact]
         public void SyncCommandStartsPausesAndResumes()
         {
@@ -145,7 +154,7 @@ namespace ixvatro.Tests
                 MySetting.SetAutoSync("False");
                 string local = MyCache.GetPersonalFolder().FullName;
                 File.WriteAllText(Path.Combine(local, "small.txt"), "small");
-                byte[] big = new byte[3 * 1024 * 1024 + 5];
+                byte[] big = new byte[8 * 1024 * 1024 + 5];
                 new Random(2).NextBytes(big);
                 File.WriteAllBytes(Path.Combine(local, "big.bin"), big);
 
@@ -166,6 +175,14 @@ namespace ixvatro.Tests
                     Assert.Equal(SyncStatus.Pause, form.Helper.GetPersonalSyncStatus());
                     Assert.Equal(TaskStatus.Pause, bigTask().TaskStatus);
                     Assert.DoesNotContain(ServerFiles(0), f => f.fileName == "big.bin");
+
+                    long paused = bigTask().Progress;
+                    sync.PerformClick();
+                    Until(() => bigTask().Progress > paused, form.Helper);
+                    sync.PerformClick();
+                    Until(() => !form.Helper.CommandUpSyncWorker.IsBusy, form.Helper);
+                    string record = File.ReadAllText(Path.Combine(FormHelper.GetIxvatroRoot(), "verify_temp", bigTask().FileMd5 + ".verify"));
+                    Assert.StartsWith(Md5Help.GetMD5(big.Take(102400).ToArray()), record);
 
                     sync.PerformClick();
                     Until(() => false, form.Helper);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
 using ixvatro.synclient.domain.model.dto;
 using ixvatro.synclient.repository.model;
 using ixvatro.synclient.winform.component;
@@ -63,14 +65,44 @@ namespace ixvatro.Tests
             Type menu = typeof(MySetting).Assembly.GetType("ixvatro.synclient.winform.component.Contextmenue");
             Func<bool> isSet = () => (bool)menu.GetMethod("IsRegistryKeySet").Invoke(null, null);
 
-            menu.GetMethod("AddToConextmenue").Invoke(null, new object[] { "用 synclient 打开", "synclient.exe" });
+            menu.GetMethod("AddToConextmenue").Invoke(null, new object[] { "用 synclient 打开", @"C:\Program Files\synclient.exe" });
             Assert.True(isSet());
             using (RegistryKey command = Registry.ClassesRoot.OpenSubKey(@"*\shell\NewMenuOption\command"))
-                Assert.Equal("synclient.exe %1", command.GetValue(""));
+                Assert.Equal(@"""C:\Program Files\synclient.exe"" ""%1""", command.GetValue(""));
 
             menu.GetMethod("RemoveFromContextmenue").Invoke(null, null);
             Assert.False(isSet());
             Assert.Null(Registry.ClassesRoot.OpenSubKey(@"*\shell\NewMenuOption"));
+        }
+
+        // A server that ignores the Range header sends the whole file again; the partial file is then
+        // written from its start, not appended to.
+        [Fact]
+        public void ResumedDownloadFromAServerThatIgnoresRangeIsWholeOnce()
+        {
+            int port = DomainTests.FreePort();
+            var server = new HttpListener();
+            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Start();
+            server.BeginGetContext(r =>
+            {
+                var ctx = server.EndGetContext(r);
+                var reply = Encoding.UTF8.GetBytes("hello world");
+                ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                ctx.Response.Close();
+            }, null);
+            string cache = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cache");
+            File.WriteAllText(cache, "hello");
+            try
+            {
+                HttpDownload.DownloadFile(cache, "http://127.0.0.1:" + port + "/f", new TaskEntity { FileName = "f", FileSize = 11 });
+                Assert.Equal("hello world", File.ReadAllText(cache));
+            }
+            finally
+            {
+                server.Close();
+                File.Delete(cache);
+            }
         }
 
         [Fact]

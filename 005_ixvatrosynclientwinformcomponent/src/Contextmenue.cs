@@ -25,8 +25,9 @@ namespace ixvatro.synclient.winform.component
 
                 RegCommand = Registry.ClassesRoot.CreateSubKey(Command);
 
-                // The shell replaces %1 with the selected file when the entry is clicked.
-                if (RegCommand != null) RegCommand.SetValue("", path + " %1");
+                // The shell replaces %1 with the selected file when the entry is clicked. Both are
+                // quoted, so paths with spaces stay one argument each.
+                if (RegCommand != null) RegCommand.SetValue("", "\"" + path + "\" \"%1\"");
             }
             catch (Exception ex)
             {
@@ -72,8 +73,10 @@ namespace ixvatro.synclient.winform.component
         {
             // Only the command key is checked, so a menu key left without a command reads as not
             // set.
-            if (Registry.ClassesRoot.OpenSubKey(Command) != null)
+            RegistryKey RegCommand = Registry.ClassesRoot.OpenSubKey(Command);
+            if (RegCommand != null)
             {
+                RegCommand.Close();
                 return true;
             }
             return false;

@@ -207,7 +207,7 @@ namespace ixvatro.synclient.winform.component
                     // Folders whose name exceeds the 60-character limit used throughout this class
                     // are counted but not walked, matching the sync, which does not descend into
                     // them.
-                    if (item.Substring(item.LastIndexOf('\\')).Length <= 60)
+                    if (item.Substring(item.LastIndexOf('\\') + 1).Length <= 60)
                     {
                         GetAllFileNum(item);
                     }
@@ -263,15 +263,15 @@ namespace ixvatro.synclient.winform.component
                 foreach (var fileEntry in nameList)
                 {
                     string path = Path.Combine(MyCache.GetPersonalFolder().FullName, FileHelper.CheckRelativePath(fileEntry.Path));
-                    // A failure to delete the folder is ignored, and the database entry is removed
-                    // regardless. Without the database entry, the next pass no longer sees the
-                    // folder as server-deleted.
+                    // When the folder cannot be deleted, its database entry is kept, so the next pass
+                    // still sees the folder as server-deleted and tries again.
                     try
                     {
                         FileHelper.SafeDeleteDirectory(path, true);
                     }
                     catch (Exception)
                     {
+                        continue;
                     }
                     MyCache.GetPersonalRepo().Delete(fileEntry.FileId);
                 }
@@ -1037,7 +1037,7 @@ namespace ixvatro.synclient.winform.component
                                 case (SyncChangeType.ServerModify | SyncChangeType.ServerRename):
                                     try
                                     {
-                                        File.Delete(filePath);
+                                        File.Delete(localFile.FullName);
                                     }
                                     catch (Exception ex)
                                     {
@@ -1422,10 +1422,13 @@ namespace ixvatro.synclient.winform.component
                             MyCache.CurrentUpProcessing = localFile.FullName;//本地存在当前项   
                             // Tracked here, at this path and under this parent, but missing from
                             // the server, so the file was deleted on the server. A delete-local
-                            // task is queued under a fresh id, and the row is re-keyed to it.
+                            // task is queued under a fresh id, and the row is re-keyed to it: the
+                            // row under the old id is removed, so no row is left whose key and
+                            // FileId differ.
                             if (locadb.FileName.Equals(localFile.Name)
                                 && locadb.ParentFolderId == parentFolderId)
                             {
+                                long oldFileID = locadb.FileId;
                                 locadb.FileId = TaskIdGen.NextId();
 
                                 AddParentTask(parentFolderId, fileType, locadb.FileId, locadb.FileName,
@@ -1435,10 +1438,12 @@ namespace ixvatro.synclient.winform.component
 
                                 if (locadb.FileType == FileEntityType.PersonalFile)
                                 {
+                                    MyCache.GetPersonalRepo().DeleteFileList(false, oldFileID, true);
                                     MyCache.GetPersonalRepo().Replace(locadb);
                                 }
                                 else
                                 {
+                                    MyCache.GetEnterpriseRepo().DeleteFileList(false, oldFileID, true);
                                     MyCache.GetEnterpriseRepo().Replace(locadb);
                                 }
                             }

@@ -66,7 +66,15 @@ namespace ixvatro.synclient.winform.component
                     LogHelper.WriterLog(LogHelper.LogType.INFO, "HttpDownload_DownloadFile", string.Format("下载文件{0},从{1}字节断点续传开始", task.FileName, totalFileLength));
                 }
 
-                using (Stream ns = ((HttpWebResponse) myRequest.GetResponse()).GetResponseStream())
+                HttpWebResponse response = (HttpWebResponse) myRequest.GetResponse();
+                if (totalFileLength > 0 && response.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    // The server ignored the range and sends the whole file, so the partial file
+                    // is written again from its start.
+                    sw.SetLength(0);
+                    task.Progress = 0;
+                }
+                using (Stream ns = response.GetResponseStream())
                 {
                     if (ns != null)
                     {
@@ -98,14 +106,14 @@ namespace ixvatro.synclient.winform.component
 
                                     idDelta += size;
 
-                                    // Elapsed.Seconds counts whole seconds only. For example,
-                                    // 30000 bytes over 1.8 s gives 30000 / 1 = 30000 B/s.
+                                    // The speed uses the whole elapsed time. For example, 30000
+                                    // bytes over 1.8 s gives 30000 / 1.8 = 16667 B/s.
                                     if (sh.Elapsed.Seconds > 0 && idDelta < results.Length)
                                     {
                                         sh.Stop();
                                         if (task != null)
                                         {
-                                            task.Speed = Convert.ToInt64(idDelta/sh.Elapsed.Seconds);
+                                            task.Speed = Convert.ToInt64(idDelta/sh.Elapsed.TotalSeconds);
                                             task.Progress = task.Progress + idDelta;
                                            
                                             MyCache.CurrentDownProcessing = task.FileName + "           已下载" +
@@ -124,7 +132,7 @@ namespace ixvatro.synclient.winform.component
                                         // accumulated amount is added to Progress. Anything beyond
                                         // one buffer is carried into the growth check below.
                                         sh.Stop();
-                                        task.Speed = Convert.ToInt64(results.Length);
+                                        task.Speed = Convert.ToInt64(CalcSpeed(idDelta, sh.Elapsed));
                                         task.Progress = task.Progress + idDelta;
                                         MyCache.CurrentDownProcessing = task.FileName + "           已下载" +
                                                                         FileSize.Format(task.Progress) + "/" +
@@ -169,6 +177,11 @@ namespace ixvatro.synclient.winform.component
                                         sh.Start();
                                     }
 
+                                }
+                                // Bytes read since the last report count as well.
+                                if (task != null)
+                                {
+                                    task.Progress = task.Progress + idDelta;
                                 }
 
                                 objBinaryWriter.Flush();

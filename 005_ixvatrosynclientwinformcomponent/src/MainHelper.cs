@@ -1015,7 +1015,8 @@ namespace ixvatro.synclient.winform.component
                 Directory.CreateDirectory(tmpPath);
             }
             // The per-file block MD5 record is keyed by the whole-file MD5 under verify_temp.
-            // File.CreateText below truncates it, so each call starts a fresh record.
+            // A first upload starts a fresh record; a resume appends to the earlier one, so the
+            // record still lists every block the server holds.
             string md5Path = Path.Combine(tmpPath, taskEntity.FileMd5 + ".verify");
             // Resuming with no saved record, or an empty one, means the block MD5 history is
             // incomplete. isWait is then false, so ChunkedUploadAppend does not append to or
@@ -1030,7 +1031,7 @@ namespace ixvatro.synclient.winform.component
             }
             FileNewDTO uploadDto = null;
             using (FileStream localFileStream = localFileInfo.OpenRead())
-            using (StreamWriter sw = File.CreateText(md5Path))
+            using (StreamWriter sw = offset > 0 ? File.AppendText(md5Path) : File.CreateText(md5Path))
             {
                 //第一次上传
                 if (offset == 0)
@@ -1071,7 +1072,11 @@ namespace ixvatro.synclient.winform.component
                         uploadDto = ChunkedUploadAppend(taskEntity, localFileStream, uploadDto.uploadedSize, ignoreSame, sw, md5Path, fileId, isWait, parentFolderId,uploadDto.milliseconds,shareId , version);
                         // The server reports fileSize only once the whole file is in. Equal to the
                         // expected size ends the loop; larger means a mismatch and the result is
-                        // discarded as null.
+                        // discarded as null. Null means a retried upload already ended the task.
+                        if (uploadDto == null)
+                        {
+                            break;
+                        }
                         if (uploadDto.fileSize > 0)
                         {
                             if (uploadDto.fileSize == taskEntity.FileSize)
@@ -1236,6 +1241,8 @@ namespace ixvatro.synclient.winform.component
                     }
                     catch (ApplicationException)
                     {//IO异常，休眠15s后重试
+                        // The record is released first, so the new upload below can write it.
+                        write.Close();
                         Thread.Sleep(15 * 1000);
                         while (true)
                         {
@@ -1249,6 +1256,8 @@ namespace ixvatro.synclient.winform.component
                                 Thread.Sleep(5 * 1000);//休眠5s上传还是失败，需要继续休眠再重试，不然又会报错
                             }
                         }
+                        // The new upload has finished the task and set its status; null ends this one.
+                        return null;
                     }
 
                 }
@@ -1260,8 +1269,7 @@ namespace ixvatro.synclient.winform.component
                 sw.Stop();
                 long milseconds = sw.ElapsedMilliseconds;
                 long nowSpeed = 0;//计算最近一次实际速度
-                // newUploadDto is null if the last-chunk path fell into the retry loop below, so
-                // this dereference relies on ComandUploadSection having returned a value.
+                // The retry path above has already returned, so newUploadDto holds the server reply.
                 newUploadDto.milliseconds = milseconds;
                 // Any chunk faster than two seconds is padded with a sleep to two seconds, which
                 // keeps the upload near the limit. The real elapsed time is already stored in
@@ -1308,8 +1316,9 @@ namespace ixvatro.synclient.winform.component
                     }
 
                     uploadDto = FileSvr.UploadSectionWait(param, byteArray);
-                    // The record is deleted after the final chunk whether or not a quick-verify
-                    // code was sent.
+                    // The record is closed and deleted after the final chunk whether or not a
+                    // quick-verify code was sent.
+                    write.Close();
                     File.Delete(md5Path);
                 }
                 else
@@ -1325,6 +1334,7 @@ namespace ixvatro.synclient.winform.component
                         param.quickVerifyCode = Md5Help.GetMD5(File.ReadAllBytes(md5Path));
                     }
                     uploadDto = FileSvr.UploadSectionWait(param, newByte);
+                    write.Close();
                     File.Delete(md5Path);
                 }
             }

@@ -142,16 +142,16 @@ namespace ixvatro.synclient.winform.component
         public static System.IO.DirectoryInfo GetRoot()
         {
             // A single-argument Combine returns the account folder path unchanged, so the account
-            // folder itself is marked as Persional.
+            // folder itself is kept marked as Account, as GetAccountFolder marks it.
             string path = Path.Combine(GetAccountFolder().FullName);
             DirectoryInfo folder = new DirectoryInfo(path);
             if (folder.Exists) {
-                if (FileHelper.ReadBinFile(path) != PelrafenFolderType.Persional)
-                    FileHelper.WriteBinFile(folder.FullName, PelrafenFolderType.Persional);
+                if (FileHelper.ReadBinFile(path) != PelrafenFolderType.Account)
+                    FileHelper.WriteBinFile(folder.FullName, PelrafenFolderType.Account);
             }
             else {
                 folder.Create();
-                FileHelper.WriteBinFile(folder.FullName, PelrafenFolderType.Persional);
+                FileHelper.WriteBinFile(folder.FullName, PelrafenFolderType.Account);
             }
             return folder;
         }

@@ -30,6 +30,8 @@ namespace ixvatro.synclient.winform.component.UserContrl
 
         private void Init()
         {
+            // Added to components, so disposing the control stops and disposes the timer.
+            components.Add(showSyncStatus);
             showSyncStatus.Tick += new EventHandler(ShowSyncStatus_Tick);
             // The value is in milliseconds, so 2000 is two seconds.
             showSyncStatus.Interval = 2000;
