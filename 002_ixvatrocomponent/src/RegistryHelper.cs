@@ -29,7 +29,8 @@ namespace ixvatro.component
             // an empty result means absent, unreadable or stored empty.
             try
             {
-                returnValue = rootRegistry.OpenSubKey(softwareKey).GetValue(key).ToString();
+                using (RegistryKey subKey = rootRegistry.OpenSubKey(softwareKey))
+                    returnValue = subKey.GetValue(key).ToString();
             }
             catch { }
             return returnValue;
@@ -47,6 +48,7 @@ namespace ixvatro.component
                 psKey = rootRegistry.CreateSubKey(softwareKey);
             }
             psKey.SetValue(key, value);
+            psKey.Close();
             return true;
         }
     }
