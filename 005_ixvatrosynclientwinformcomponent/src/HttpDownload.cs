@@ -113,7 +113,7 @@ namespace ixvatro.synclient.winform.component
                                         sh.Stop();
                                         if (task != null)
                                         {
-                                            task.Speed = Convert.ToInt64(idDelta/sh.Elapsed.TotalSeconds);
+                                            task.Speed = Convert.ToInt64(CalcSpeed(idDelta, sh.Elapsed));
                                             task.Progress = task.Progress + idDelta;
                                            
                                             MyCache.CurrentDownProcessing = task.FileName + "           已下载" +
